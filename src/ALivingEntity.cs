@@ -1,4 +1,3 @@
-using CoherentNoise;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Timber_and_Stone;
 using Timber_and_Stone.Tasks;
-using Timber_and_Stone.Storage;
 using Timber_and_Stone.API.Event;
 
 public class ArcheryTarget : BuildStructure

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Timber_and_Stone.Voxel;
 using Timber_and_Stone.Blocks;
 using Timber_and_Stone.API;
 using Timber_and_Stone.API.Event;

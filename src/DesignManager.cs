@@ -1,4 +1,3 @@
-using Pathfinding.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 
-public class GUIManager : AManager<GUIManager>
+public partial class GUIManager : AManager<GUIManager>
 {
     /// <summary>
     /// Draws one frame of the start menu for whichever screen "startMenu" names. IMGUI calls this

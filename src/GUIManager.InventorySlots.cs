@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Timber_and_Stone.Profession.Human;
 using UnityEngine;
-using Resource = Timber_and_Stone.Resource.Resource;
 
 public partial class GUIManager : AManager<GUIManager> {
 #region Inventory Slot Preferences
@@ -143,7 +142,7 @@ public partial class GUIManager : AManager<GUIManager> {
                     // item. The count is then 0, and the row turns gray in the same frame.
                     if (AManager<ResourceManager>.getInstance().materials[weapons[i]] == 0)
                         GUI.color = Color.gray;
-                    GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[weapons[i]]).GetComponent<Timber_and_Stone.Equipment.Equipment>().equipmentName, textStyle); // Weapon Types.
+                    GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[weapons[i]]).GetComponent<Equipment>().equipmentName, textStyle); // Weapon Types.
                     GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 188, 22 ), string.Empty + AManager<ResourceManager>.getInstance().materials[weapons[i]], rightTextStyle); // Weapon Types.
 
                     // Resets the colour so a grayed row does not tint the next row or the rest of
@@ -213,7 +212,7 @@ public partial class GUIManager : AManager<GUIManager> {
 
                 if (AManager<ResourceManager>.getInstance().materials[offs[i]] == 0)
                     GUI.color = Color.gray;
-                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[offs[i]]).GetComponent<Timber_and_Stone.Equipment.Equipment>().equipmentName, textStyle); // Off Types.
+                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[offs[i]]).GetComponent<Equipment>().equipmentName, textStyle); // Off Types.
                 GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 188, 22 ), string.Empty + AManager<ResourceManager>.getInstance().materials[offs[i]], rightTextStyle); // Off Types.
 
                 GUI.color = Color.white;
@@ -251,7 +250,7 @@ public partial class GUIManager : AManager<GUIManager> {
 
                 if (AManager<ResourceManager>.getInstance().materials[helms[i]] == 0)
                     GUI.color = Color.gray;
-                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[helms[i]]).GetComponent<Timber_and_Stone.Equipment.Equipment>().equipmentName, textStyle); // Helm Types.
+                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[helms[i]]).GetComponent<Equipment>().equipmentName, textStyle); // Helm Types.
                 GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 188, 22 ), string.Empty + AManager<ResourceManager>.getInstance().materials[helms[i]], rightTextStyle); // Helm Types.
 
                 GUI.color = Color.white;
@@ -288,7 +287,7 @@ public partial class GUIManager : AManager<GUIManager> {
 
                 if (AManager<ResourceManager>.getInstance().materials[chests[i]] == 0)
                     GUI.color = Color.gray;
-                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[chests[i]]).GetComponent<Timber_and_Stone.Equipment.Equipment>().equipmentName, textStyle); // Chest Types.
+                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[chests[i]]).GetComponent<Equipment>().equipmentName, textStyle); // Chest Types.
                 GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 188, 22 ), string.Empty + AManager<ResourceManager>.getInstance().materials[chests[i]], rightTextStyle); // Chest Types.
 
                 GUI.color = Color.white;
@@ -323,7 +322,7 @@ public partial class GUIManager : AManager<GUIManager> {
 
                 if (AManager<ResourceManager>.getInstance().materials[boots[i]] == 0)
                     GUI.color = Color.gray;
-                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[boots[i]]).GetComponent<Timber_and_Stone.Equipment.Equipment>().equipmentName, textStyle); // Boots Types.
+                GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 194, 22 ), ((Component)AManager<ResourceManager>.getInstance().resourceObjects[boots[i]]).GetComponent<Equipment>().equipmentName, textStyle); // Boots Types.
                 GUI.Label(new Rect( subWindow.xMin + 6, subWindow.yMin + 25 + 22 + i * 22, 188, 22 ), string.Empty + AManager<ResourceManager>.getInstance().materials[boots[i]], rightTextStyle); // Boots Types.
 
                 GUI.color = Color.white;

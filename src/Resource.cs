@@ -1,5 +1,4 @@
 using UnityEngine;
-using SPGL;
 
 /// <summary>
 /// Describes a type of resource and additional state
@@ -36,7 +35,7 @@ public class Resource : MonoBehaviour {
 	{
 		// The index must lie within resourceObjects or the indexer throws; only a null entry is
 		// handled.
-		Transform t = Timber_and_Stone.AManager<ResourceManager>.getInstance().resourceObjects[id];
+		Transform t = AManager<ResourceManager>.getInstance().resourceObjects[id];
 		if(t != null)
 		{
 			// May still be null when the object carries no Resource component.

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Timber_and_Stone;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Profession.Human;
-using Timber_and_Stone.Translation;
 using Timber_and_Stone.Event;
 using Timber_and_Stone.API.Event;
 using Timber_and_Stone.Utility;

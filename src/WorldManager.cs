@@ -68,7 +68,7 @@ public class WorldManager : AManager<WorldManager>
         // Options are loaded 0.75 s after start rather than in this frame.
         StartCoroutine( LoadConfig(0.75f) );
 
-        new GameObject("UnityThreading", typeof(Utility.UnityThreading));
+        new GameObject("UnityThreading", typeof(Timber_and_Stone.Utility.UnityThreading));
 		new GameObject("Plugin Manager", typeof(PluginManager));
     }
 

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Timber_and_Stone;
-using Timber_and_Stone.Entities;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.API.Event;
-using Timber_and_Stone.Storage;
 using Timber_and_Stone.API;
-using Timber_and_Stone.Plants;
 
 namespace Timber_and_Stone
 {

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Timber_and_Stone.API;
 using Timber_and_Stone.Event;

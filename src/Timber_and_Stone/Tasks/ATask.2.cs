@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Timber_and_Stone.Utilities;
 using UnityEngine;
 
 namespace Timber_and_Stone.Tasks

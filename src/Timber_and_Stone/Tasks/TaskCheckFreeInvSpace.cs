@@ -28,7 +28,7 @@ namespace Timber_and_Stone.Tasks {
 			// becomes 20.
 			float carrying = Mathf.Round(unit.GetInventoryWeight() * 100) / 100;
 			if (carrying > unit.inventoryMaxWeight) {
-				TaskEmptyInventory emptyTask = new TaskEmptyInventory((Timber_and_Stone.APlayableEntity)unit);
+				TaskEmptyInventory emptyTask = new TaskEmptyInventory((APlayableEntity)unit);
 				yield return emptyTask;
 				completedSuccessfully = emptyTask.completedSuccessfully;
 			} else {

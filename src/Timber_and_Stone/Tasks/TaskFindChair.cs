@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Timber_and_Stone.AI;
 
 namespace Timber_and_Stone.Tasks{
 	/// <summary>

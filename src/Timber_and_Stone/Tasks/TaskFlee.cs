@@ -1,6 +1,5 @@
 namespace Timber_and_Stone.Tasks{
 	using System.Collections.Generic;
-	using Timber_and_Stone.AI;
 	using UnityEngine;
 	
 	/// <summary>

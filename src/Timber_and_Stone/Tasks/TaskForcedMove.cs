@@ -2,7 +2,6 @@ namespace Timber_and_Stone.Tasks {
 
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Timber_and_Stone.AI;
 
 	class TaskForcedMove : ATask {
 

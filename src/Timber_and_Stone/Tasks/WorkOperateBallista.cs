@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Timber_and_Stone.Utility;
 using UnityEngine;
-using ALivingEntity = Timber_and_Stone.ALivingEntity;
 
 namespace Timber_and_Stone.Tasks
 {

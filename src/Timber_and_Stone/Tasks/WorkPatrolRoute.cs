@@ -4,7 +4,6 @@ using System.Linq;
 using Timber_and_Stone;
 using UnityEngine;
 
-using ALivingEntity = Timber_and_Stone.ALivingEntity;
 
 namespace Timber_and_Stone.Tasks
 {

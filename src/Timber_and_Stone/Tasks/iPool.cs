@@ -3,8 +3,6 @@
 using Timber_and_Stone.API;
 using Timber_and_Stone.API.Event;
 using Timber_and_Stone.Event;
-using Timber_and_Stone.Planning;
-using Timber_and_Stone.Utilities;
 using UnityEngine;
 
 #endregion

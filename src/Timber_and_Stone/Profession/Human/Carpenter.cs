@@ -1,7 +1,6 @@
 using UnityEngine;
 using Timber_and_Stone;
 using System.Collections.Generic;
-using HUD;
 using System.Linq;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Utility;
@@ -40,7 +39,7 @@ namespace Timber_and_Stone.Profession.Human
 		
 		public override ItemList GetDefaultItems ()
 		{
-			return ItemList.Optional(AManager<SPGL.ResourceManager>.getInstance().listIndexTunic.ToReverseArray<int>());
+			return ItemList.Optional(AManager<ResourceManager>.getInstance().listIndexTunic.ToReverseArray<int>());
 		}
 	 	/// <summary>
 	 	/// Returns the static list itself, so a caller that modifies it changes the pools for all

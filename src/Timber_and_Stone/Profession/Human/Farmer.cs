@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Timber_and_Stone;
-using HUD;
 using System.Linq;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Utility;
@@ -39,7 +38,7 @@ namespace Timber_and_Stone.Profession.Human
 		
 		public override ItemList GetDefaultItems ()
 		{
-			return ItemList.Optional(AManager<SPGL.ResourceManager>.getInstance().listIndexTunic.ToReverseArray<int>());
+			return ItemList.Optional(AManager<ResourceManager>.getInstance().listIndexTunic.ToReverseArray<int>());
            		}
 	 	/// <summary>
 	 	/// Returns an empty new list, not workPools; only getProfessionTask uses the real pools.

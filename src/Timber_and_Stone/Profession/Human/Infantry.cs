@@ -1,7 +1,6 @@
 using UnityEngine;
 using Timber_and_Stone;
 using System.Collections.Generic;
-using HUD;
 using System.Linq;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Utility;
@@ -47,20 +46,20 @@ namespace Timber_and_Stone.Profession.Human
 					// The Clear right after construction has no effect; the same list is reused
 					// and cleared between slots.
 					List<int> temp = new List<int>();temp.Clear();
-					temp.AddRange(AManager<SPGL.ResourceManager>.getInstance().listIndexChainHelm);
-					temp.AddRange(AManager<SPGL.ResourceManager>.getInstance().listIndexPlateHelm);
+					temp.AddRange(AManager<ResourceManager>.getInstance().listIndexChainHelm);
+					temp.AddRange(AManager<ResourceManager>.getInstance().listIndexPlateHelm);
 					// Reversed, so the later-added plate helm indices come before the chain ones.
 					int[] helms = temp.ToReverseArray<int>();
 					
 					temp.Clear();
-					temp.AddRange(AManager<SPGL.ResourceManager>.getInstance().listIndexTunic);
-					temp.AddRange(AManager<SPGL.ResourceManager>.getInstance().listIndexChainChest);
-					temp.AddRange(AManager<SPGL.ResourceManager>.getInstance().listIndexPlateChest);
+					temp.AddRange(AManager<ResourceManager>.getInstance().listIndexTunic);
+					temp.AddRange(AManager<ResourceManager>.getInstance().listIndexChainChest);
+					temp.AddRange(AManager<ResourceManager>.getInstance().listIndexPlateChest);
 					// Order added is tunic, chain, plate; reversing puts plate chest pieces first.
 					int[] chests = temp.ToReverseArray<int>();
 					
 					temp.Clear();
-					temp.AddRange(AManager<SPGL.ResourceManager>.getInstance().listIndexBoots);
+					temp.AddRange(AManager<ResourceManager>.getInstance().listIndexBoots);
 					int[] boots = temp.ToReverseArray<int>();
 
 					// All combines the three slots; each is Optional, so the unit can still start

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Timber_and_Stone;
 using System.Collections.Generic;
-using HUD;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Utility;
 

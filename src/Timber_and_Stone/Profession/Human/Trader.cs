@@ -1,7 +1,6 @@
 using UnityEngine;
 using Timber_and_Stone;
 using System.Collections.Generic;
-using HUD;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Utility;
 
@@ -39,7 +38,7 @@ namespace Timber_and_Stone.Profession.Human
 		
 		public override ItemList GetDefaultItems ()
 		{
-			return ItemList.Optional(AManager<SPGL.ResourceManager>.getInstance().listIndexTunic.ToReverseArray<int>());
+			return ItemList.Optional(AManager<ResourceManager>.getInstance().listIndexTunic.ToReverseArray<int>());
            		}
 	 	public override List<string> getWorkPools()
 		{
