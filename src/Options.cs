@@ -35,6 +35,13 @@ public class Options : AManager<Options>
 	public Transform cameraFP;
     
     public bool[] toggleOptions;
+
+    /// <summary>
+    /// Indices into toggleOptions; 10 is "Transparent backgrounds for GUI windows", which hides
+    /// the background box drawn under a window.
+    /// </summary>
+    public enum eToggles { hideWindowBG = 10 }
+    public enum OptionTypes { TransparentWindows = 10 }
     
     public bool windowedMode;
 

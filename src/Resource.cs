@@ -27,6 +27,12 @@ public class Resource : MonoBehaviour {
 	public string info;	
 	public int storageIndex;
 	public int stackAmount;
+
+	/// <summary>
+	/// Resource indices that code names, the same numbers that CreateStartMats and the farming
+	/// tasks use.
+	/// </summary>
+	public enum ResourceNames { FOOD = 3, WHEAT = 40 }
 	
 	/// <summary>
 	/// Looks up the prefab for a resource index and returns its Resource component.
