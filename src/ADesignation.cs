@@ -21,9 +21,9 @@ public abstract class ADesignation : MonoBehaviour {
     }
 
     /// <summary>
-    /// True when this zone already holds the block, so a new zone there would overlap it.
+    /// True when the zone holds the block at this chunk and block index.
     /// </summary>
-    public bool CheckDuplicateZone(Vector3 chunk, Vector3 block)
+    public bool Contains(Vector3 chunk, Vector3 block)
     {
         for (int i = 0; i < blocks.Count; i++)
         {
@@ -31,5 +31,13 @@ public abstract class ADesignation : MonoBehaviour {
                 return true;
         }
         return false;
+    }
+
+    /// <summary>
+    /// True when this zone already holds the block, so a new zone there would overlap it.
+    /// </summary>
+    public bool CheckDuplicateZone(Vector3 chunk, Vector3 block)
+    {
+        return Contains(chunk, block);
     }
 }

@@ -94,6 +94,14 @@ namespace Timber_and_Stone
             return FromChunkBlock(c.chunk, c.block + offset);
         }
 
+        /// <summary>
+        /// A Vector3 offset is cast to whole blocks as (Vector3i) does.
+        /// </summary>
+        public static Coordinate operator +(Coordinate c, Vector3 offset)
+        {
+            return c + (Vector3i)offset;
+        }
+
         public static Coordinate operator -(Coordinate c, Vector3i offset)
         {
             return FromChunkBlock(c.chunk, c.block - offset);
