@@ -1,0 +1,20 @@
+// Stand-in for the game engine: the GUI event of the frame. GUI.BeginFrame fills it from the
+// host's input: a click (MouseDown, button 0 or 1) or a key pressed this frame (KeyDown, keyCode).
+namespace UnityEngine
+{
+    public enum EventType { MouseDown = 0, KeyDown = 4, Repaint = 7, Used = 12 }
+
+    public class Event
+    {
+        static readonly Event s_Current = new Event();
+
+        public static Event current { get { return s_Current; } }
+
+        public EventType type = EventType.Repaint;
+        public int button;
+        public KeyCode keyCode;
+
+        // In the coordinates of the current window or scroll view.
+        public Vector2 mousePosition { get { return GUI.LocalMouse(); } }
+    }
+}
