@@ -1,0 +1,12 @@
+// Stand-in for the game engine: the 4x4 matrix, as far as the camera's matrices and the GL calls
+// use it (its sixteen elements, row then column). There is no renderer here to consume it.
+namespace UnityEngine
+{
+    public struct Matrix4x4
+    {
+        public float m00, m01, m02, m03;
+        public float m10, m11, m12, m13;
+        public float m20, m21, m22, m23;
+        public float m30, m31, m32, m33;
+    }
+}
