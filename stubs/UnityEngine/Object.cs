@@ -160,6 +160,7 @@ namespace UnityEngine
         public Light light { get { return GetComponent<Light>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
         /// <summary>The first active scene object of that name, or of that path of names ("a/b").</summary>
         public static GameObject Find(string name)
@@ -211,6 +212,7 @@ namespace UnityEngine
         public Light light { get { return GetComponent<Light>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
         /// <summary>Called on an engine component after Instantiate copied its fields, to give it its own copies of inner state.</summary>
         internal virtual void AfterClone() { }
