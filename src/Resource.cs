@@ -1,5 +1,4 @@
 using UnityEngine;
-using SPGL;
 
 /// <summary>
 /// Describes a type of resource and additional state
@@ -28,6 +27,12 @@ public class Resource : MonoBehaviour {
 	public string info;	
 	public int storageIndex;
 	public int stackAmount;
+
+	/// <summary>
+	/// Resource indices that code names, the same numbers that CreateStartMats and the farming
+	/// tasks use.
+	/// </summary>
+	public enum ResourceNames { FOOD = 3, WHEAT = 40 }
 	
 	/// <summary>
 	/// Looks up the prefab for a resource index and returns its Resource component.
@@ -36,7 +41,7 @@ public class Resource : MonoBehaviour {
 	{
 		// The index must lie within resourceObjects or the indexer throws; only a null entry is
 		// handled.
-		Transform t = Timber_and_Stone.AManager<ResourceManager>.getInstance().resourceObjects[id];
+		Transform t = AManager<ResourceManager>.getInstance().resourceObjects[id];
 		if(t != null)
 		{
 			// May still be null when the object carries no Resource component.
