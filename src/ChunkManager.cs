@@ -166,7 +166,7 @@ public partial class ChunkManager : AManager<ChunkManager>
     /// steps back 0.8 voxel to find the cell in front. It returns the hit chunk, the hit block and
     /// the offset to that cell.
     /// </summary>
-    public Vector3[] Pick(Vector3 pos, Vector3 dir, bool mousePick)
+    public Vector3[] Pick(Vector3 pos, Vector3 dir, bool mousePick = false)
     {
 
 		float edgePosition = AManager<WorldManager>.getInstance().GetEdgePosition();
@@ -990,7 +990,7 @@ public partial class ChunkManager : AManager<ChunkManager>
 		return objects.Length > 0;
 	}
 
-	public int WalkableBlock(Vector3 cPos, Vector3 bPos, Vector3 check, bool climbWalls, bool cantWalkonWater, bool workCheck, bool underWater)
+	public int WalkableBlock(Vector3 cPos, Vector3 bPos, Vector3 check, bool climbWalls = false, bool cantWalkonWater = false, bool workCheck = false, bool underWater = false)
     {
         return WalkableBlock (cPos, bPos, check, climbWalls, cantWalkonWater, workCheck, underWater, new List<Collider> ());
     }
@@ -1383,7 +1383,7 @@ public partial class ChunkManager : AManager<ChunkManager>
         return chunkArray [xChunk, yChunk, zChunk].blocks [xBlock, yBlock, zBlock].closedNode;
     }
 	
-	public int GetBlockAtPosition(Vector3 cPos, Vector3 bPos, Vector3 checkPos, bool blockOnTop)
+	public int GetBlockAtPosition(Vector3 cPos, Vector3 bPos, Vector3 checkPos = default(Vector3), bool blockOnTop = false)
 	{
         int xChunk, yChunk, zChunk, xBlock, yBlock, zBlock;
         if (!normalizeCoordinates(cPos, bPos + checkPos, out xChunk, out yChunk, out zChunk, out xBlock, out yBlock, out zBlock)) {
@@ -1910,7 +1910,7 @@ public partial class ChunkManager : AManager<ChunkManager>
 	/// <param name="tile">Block Type.</param>
 	/// <param name="rebuild">Rebuild mesh.</param>
 	/// <param name="rebuildAdjacent">Rebuild the mesh of all blocks next to the changed block</param>
-	public void AddBlock(Vector3 chunkPos, Vector3 blockPos, int tile, bool rebuild, bool rebuildAdjacent)
+	public void AddBlock(Vector3 chunkPos, Vector3 blockPos, int tile, bool rebuild = true, bool rebuildAdjacent = false)
 	{ 
 
 		// Object tiles are stored under their block ids: fence 19, scaffolding 60, and tracks 75
@@ -2357,7 +2357,7 @@ public partial class ChunkManager : AManager<ChunkManager>
 	}
 	
 	public bool CheckLOS(Vector3 myChunk, Vector3 myBlock, Vector3 targetChunk, Vector3 targetBlock, 
-		bool heightCheck, Vector3 walkingDirection, bool structureBlock, bool unitBlock)
+		bool heightCheck, Vector3 walkingDirection, bool structureBlock = false, bool unitBlock = false)
 	{
 
 		// With heightCheck, targets more than one chunk layer apart always fail.

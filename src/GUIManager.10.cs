@@ -371,7 +371,7 @@ public partial class GUIManager : AManager<GUIManager>
     /// When notification is false, the line goes into the log; when true, it goes into the urgent
     /// list.
     /// </summary>
-    public void AddTextLine(string newLine, Transform linkObject, bool notification)
+    public void AddTextLine(string newLine, Transform linkObject, bool notification = false)
     { // Add a new line to the strings list
         if(!notification){
             if (textLines.Count > 0)

@@ -180,7 +180,7 @@ public class ResourceManager : AManager<ResourceManager>
     /// <param name="index">the index of the resource</param>
     /// <param name="count">how much to remove</param>
     /// <param name="reduceWealth">whether or not to take off the worth of the item</param>
-    public void ReduceResource(int index, int count, bool reduceWealth)
+    public void ReduceResource(int index, int count, bool reduceWealth = true)
     {
             // Wealth drops by the full count even when fewer items were held, because the clamp to
             // zero only happens afterwards.

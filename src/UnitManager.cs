@@ -738,7 +738,7 @@ public class UnitManager : AManager<UnitManager>
 	/// A zero pos places the animal at a random point within the world edge. After 11 unsuitable
 	/// picks it gives up and returns null.
 	/// </summary>
-	public Transform AddAnimal(string unitType, Vector3 pos, bool load)
+	public Transform AddAnimal(string unitType, Vector3 pos = default(Vector3), bool load = false)
 	{
         if (pos == Vector3.zero)
         {

@@ -14,9 +14,10 @@ namespace Timber_and_Stone
         public Coordinate start, target;
         
         public bool pathFound;
+        public bool cancled;
         public double microtime;
         
-        public PathFinderPath(Coordinate start, Coordinate target)
+        public PathFinderPath(Coordinate start, Coordinate target = default(Coordinate))
         {
             path = new List<Vector3>();
             this.start = start;

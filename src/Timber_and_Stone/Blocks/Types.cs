@@ -29,7 +29,7 @@ namespace Timber_and_Stone.Blocks
 
         public override uint? getConstructingResource() {
             // Building it uses the registered block's own id as the resource.
-            return BlockProperties.BlockTileRoof0.id;
+            return BlockProperties.BlockTileRoof0.getID();
         }
     }
 
@@ -55,7 +55,7 @@ namespace Timber_and_Stone.Blocks
         }
 
         public override uint? getConstructingResource() {
-            return BlockProperties.BlockTileRoof1.id;
+            return BlockProperties.BlockTileRoof1.getID();
         }
     }
 
@@ -81,7 +81,7 @@ namespace Timber_and_Stone.Blocks
         }
 
         public override uint? getConstructingResource() {
-            return BlockProperties.BlockTileRoof2.id;
+            return BlockProperties.BlockTileRoof2.getID();
         }
     }
 
@@ -107,7 +107,7 @@ namespace Timber_and_Stone.Blocks
         }
 
         public override uint? getConstructingResource() {
-            return BlockProperties.BlockTileRoof3.id;
+            return BlockProperties.BlockTileRoof3.getID();
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Timber_and_Stone.Profession;
+using Human = Timber_and_Stone.Profession.Human;
 using Timber_and_Stone.Utility;
 using Timber_and_Stone;
 

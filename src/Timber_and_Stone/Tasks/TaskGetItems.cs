@@ -46,6 +46,153 @@ namespace Timber_and_Stone.Tasks{
 			base.cleanup();
 		}
 
+		/// <summary>
+		/// Reserves what the unit lacks, empties the inventory first when dropoff is set and the
+		/// load would be too heavy, then walks from storage to storage taking the reserved items
+		/// and topping up the fill items to the weight limit.
+		/// </summary>
+		public override IEnumerable<ATask> task(){
+			ResourceManager resourceManager = AManager<ResourceManager>.getInstance();
+			Transform[] resourceObjects = resourceManager.resourceObjects;
+
+			for(int pass = 0; ; pass++){
+				// What the unit carries and holds equipped counts as already gathered.
+				invClone = new Dictionary<int, int>();
+				foreach(KeyValuePair<Resource, int> itm in unit.inventory){
+					invClone.Add(itm.Key.resourceIndex, itm.Value);
+				}
+				foreach(GameObject equipped in new GameObject[]{unit.weaponR, unit.weaponL, unit.armorHelm, unit.armorChest, unit.armorBoots}){
+					Resource res = equipped != null ? equipped.GetComponent<Resource>() : null;
+					if(res != null){
+						invClone[res.resourceIndex] = (invClone.ContainsKey(res.resourceIndex) ? invClone[res.resourceIndex] : 0) + 1;
+					}
+				}
+				gainedMass = 0;
+				filling = false;
+				fillItems.Clear();
+
+				// A failed reservation ends the task; cleanup gives back what was reserved.
+				if(!retrieveItemsList(invClone, list)){
+					yield break;
+				}
+
+				if(!dropoff || pass > 0 || Mathf.Round((unit.GetInventoryWeight() + gainedMass) * 100) / 100 <= unit.inventoryMaxWeight){
+					break;
+				}
+
+				// Too heavy: the reservation goes back, the inventory is stored, and the items are
+				// counted again against what is left in it.
+				foreach(KeyValuePair<int, int> item in itemsList){
+					resourceManager.materials[item.Key] += item.Value;
+				}
+				itemsList.Clear();
+				TaskEmptyInventory emptyTask = new TaskEmptyInventory(unit);
+				yield return emptyTask;
+				if(!emptyTask.completedSuccessfully){
+					yield break;
+				}
+			}
+
+			// Fill items are only fetched while the stock has some.
+			HashSet<int> fillLeft = new HashSet<int>();
+			foreach(int item in fillItems){
+				if(resourceManager.materials[item] > 0){
+					fillLeft.Add(item);
+				}
+			}
+
+			// Each pass walks to the nearest reachable storage for the items still missing and
+			// takes what it keeps, until nothing is left or no path is found.
+			while(itemsList.Count > 0 || fillLeft.Count > 0){
+				HashSet<int> storageTypes = new HashSet<int>();
+				foreach(int item in itemsList.Keys){
+					storageTypes.Add(resourceObjects[item].GetComponent<Resource>().storageIndex);
+				}
+				foreach(int item in fillLeft){
+					storageTypes.Add(resourceObjects[item].GetComponent<Resource>().storageIndex);
+				}
+
+				List<Coordinate> targets = new List<Coordinate>();
+				Dictionary<Coordinate, BuildStructure> structures = new Dictionary<Coordinate, BuildStructure>();
+				TaskSmartWalk<TaskGetPathToBlock> pathTask = new TaskSmartWalk<TaskGetPathToBlock>(unit, delegate(Coordinate startCoord) {
+					targets.Clear();
+					structures.Clear();
+					foreach(int type in storageTypes){
+						List<Transform> storages = AManager<CraftingManager>.getInstance().FindStorage(type, unit);
+						if(storages == null){
+							continue;
+						}
+						foreach(Transform storage in storages){
+							BuildStructure s = storage.GetComponent<BuildStructure>();
+							foreach(Coordinate c in s.GetAllWorkingPositions(unit)){
+								if(!structures.ContainsKey(c)){
+									targets.Add(c);
+									structures.Add(c, s);
+								}
+							}
+						}
+					}
+					return new TaskGetPathToBlock(startCoord, targets.ToArray(), unit.GetComponent<Collider>());
+				});
+				yield return pathTask;
+				if(!pathTask.completedSuccessfully){
+					yield break;
+				}
+				BuildStructure source = structures[targets[(int)pathTask.taskPathFinder.getTargetIndex()]];
+
+				//Storage is reached here
+				unit.getModel().animation.CrossFade("gather", 0.1f);
+				// Each item takes its mass in seconds, as when storing.
+				float remainingTime = Time.deltaTime;
+				foreach(int item in new List<int>(itemsList.Keys)){
+					Resource res = resourceObjects[item].GetComponent<Resource>();
+					// A wagon keeps every item type.
+					if(res.storageIndex != source.storageIndex && source.tag != "Wagon"){
+						continue;
+					}
+					// Taken one at a time, so an interruption gives back only what is still
+					// reserved.
+					while(itemsList.ContainsKey(item)){
+						unit.inventory.Add(item, 1);
+						itemsList[item]--;
+						if(itemsList[item] == 0){
+							itemsList.Remove(item);
+						}
+						while(remainingTime < res.mass){
+							yield return null;
+							remainingTime += Time.deltaTime;
+						}
+						remainingTime -= res.mass;
+					}
+				}
+
+				// Fill items leave room for the reserved items still to be picked up elsewhere.
+				float pendingMass = 0;
+				foreach(KeyValuePair<int, int> item in itemsList){
+					pendingMass += resourceObjects[item.Key].GetComponent<Resource>().mass * item.Value;
+				}
+				foreach(int item in new List<int>(fillLeft)){
+					Resource res = resourceObjects[item].GetComponent<Resource>();
+					if(res.storageIndex != source.storageIndex && source.tag != "Wagon"){
+						continue;
+					}
+					while(resourceManager.materials[item] > 0 && unit.GetInventoryWeight() + pendingMass + res.mass <= unit.inventoryMaxWeight){
+						resourceManager.materials[item]--;
+						unit.inventory.Add(item, 1);
+						while(remainingTime < res.mass){
+							yield return null;
+							remainingTime += Time.deltaTime;
+						}
+						remainingTime -= res.mass;
+					}
+					fillLeft.Remove(item);
+				}
+				unit.PlayAnimation(ALivingEntity.Animations.Idle);
+			}
+
+			completedSuccessfully = true;
+		}
+
 		//Checks a special "deal" with the given materials remaining in the storage
 		protected void checkRequested(Dictionary<List<int>, int> requested, AItemList list) {
 			// Takes one unit off the first need that lists this item and still has a positive

@@ -20,6 +20,20 @@ namespace Timber_and_Stone.Tasks
 			this.resource = resource;
 			this.name = "Crafting " + resource.resourceName;
 		}
+
+		/// <summary>
+		/// Ranked by the distance to the nearest workshop whose tag the recipe needs; a recipe
+		/// without workshops ranks by its offset alone.
+		/// </summary>
+		public override float getPriority(Coordinate coordinate) {
+			float distance = resource.workshopTags.Length > 0 ? Mathf.Infinity : 0f;
+			foreach (BuildStructure workshop in AManager<CraftingManager>.getInstance().workshops) {
+				if (System.Array.IndexOf(resource.workshopTags, workshop.tag) >= 0) {
+					distance = Mathf.Min(distance, Vector3.Distance(coordinate.absolute, Coordinate.FromWorld(workshop.transform.position).absolute));
+				}
+			}
+			return distance + getPriorityOffset();
+		}
 		
 		/// <summary>
 		/// One entry per unit of each ingredient, so two of a resource appear twice in the All-mode

@@ -50,7 +50,7 @@ namespace Timber_and_Stone.Profession.Human
 			if(unit.faction!=null) 
 			{
 				// With a null faction the whole lookup is skipped and the unit gets no task.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					// The pool hands out a task not yet bound to anyone, so it is assigned to this
 					// unit before returning.

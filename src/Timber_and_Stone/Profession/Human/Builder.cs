@@ -52,7 +52,7 @@ namespace Timber_and_Stone.Profession.Human
 			if(unit.faction!=null) 
 			{
 				// Reached only when the unit has a faction; otherwise null is returned below.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					// Bind the pooled task to this unit before handing it back.
 					t.unit = unit;

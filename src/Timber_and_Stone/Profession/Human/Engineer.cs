@@ -53,7 +53,7 @@ namespace Timber_and_Stone.Profession.Human
 			if(unit.faction!=null) 
 			{
 				// Only runs when the unit belongs to a faction; otherwise no task is produced.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					// Assign the pooled task to this unit before returning it.
 					t.unit = unit;

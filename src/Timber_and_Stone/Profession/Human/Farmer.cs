@@ -52,7 +52,7 @@ namespace Timber_and_Stone.Profession.Human
 			if(unit.faction!=null) 
 			{
 				// Reached only with a non-null faction; a factionless Farmer gets null.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					// Bind the task to this unit before returning it.
 					t.unit = unit;

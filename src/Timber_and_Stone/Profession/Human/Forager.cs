@@ -75,7 +75,7 @@ namespace Timber_and_Stone.Profession.Human
 				{
 					listWorkPools.Add("vanilla.hunt.boar");
 				}
-				ATask t = unit.faction.getWorkPool().getWork(unit,listWorkPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,listWorkPools.ToArray());
 				if(t!=null) {
 					// Bind the task to this unit before returning it.
 					t.unit = unit;

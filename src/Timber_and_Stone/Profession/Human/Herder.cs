@@ -42,7 +42,7 @@ namespace Timber_and_Stone.Profession.Human
 		{
 			if(unit.faction!=null) 
 			{
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					t.unit = unit;
 					return t;

@@ -53,7 +53,7 @@ namespace Timber_and_Stone.Profession.Human
 			if(unit.faction!=null) 
 			{
 				// Skipped when the unit has no faction, in which case null is returned.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null)
 				{
 				  // The pooled task is assigned to this unit before it is handed back.

@@ -90,7 +90,7 @@ namespace Timber_and_Stone.Profession.Human
 				{
 					listWorkPools.Add("vanilla.military.ballista");
 				}
-				ATask t = unit.faction.getWorkPool().getWork(unit,listWorkPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,listWorkPools.ToArray());
 				if(t!=null) {
 					t.unit = unit;
 					return t;

@@ -52,7 +52,7 @@ namespace Timber_and_Stone.Profession.Human
 			if(unit.faction!=null) 
 			{
 				// Only runs for a unit with a faction; otherwise the method returns null.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					// Bind the pooled task to this unit before returning it.
 					t.unit = unit;

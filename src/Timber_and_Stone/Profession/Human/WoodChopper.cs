@@ -59,7 +59,7 @@ namespace Timber_and_Stone.Profession.Human
 			{
 				// The main pools, including ordered chopping, are tried before any independent
 				// chopping.
-				ATask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
+				AWorkTask t = unit.faction.getWorkPool().getWork(unit,workPools.ToArray());
 				if(t!=null) {
 					t.unit = unit;	
 					return t;
