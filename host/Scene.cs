@@ -110,8 +110,9 @@ namespace Host
         /// <summary>A blank placeholder for an art asset (texture, material, clip, font, skin...).</summary>
         private static object Blank(Type t)
         {
-            if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(64, 64);
+            if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
             if (t == typeof(Mesh)) return new Mesh();
+            if (t == typeof(Material)) return new Material(new Shader { name = "Diffuse" });
             return Activator.CreateInstance(t, true);
         }
 
@@ -125,9 +126,8 @@ namespace Host
         private static IEnumerable<FieldInfo> InspectorFields(Type type)
         {
             for (Type t = type; t != null && t.Assembly == game; t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0) && !f.IsInitOnly)
-                        yield return f;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly) yield return f;
         }
 
         private static bool Serializable(Type t)
@@ -482,7 +482,7 @@ namespace Host
                 b.storageIndex = GameData.Int(storage[0]);
                 b.storageAmount = GameData.Int(storage[1]);
                 b.ownerName = "";
-                foreach (string child in Words(s.Get("children")))
+                foreach (string child in GameData.List(s.Get("children", "-")))
                 {
                     string[] part = child.Split(':');
                     var c = Child(go.transform, part[0]);
