@@ -467,6 +467,8 @@ namespace Host
                 b.bedQuality = GameData.Float(s.Get("bedQuality", "0"));
                 b.shape = s.Get("shape");
                 b.showAccessPoints = true;
+                b.isBuilt = s.Get("built") == "true";
+                b.choosing = !b.isBuilt;
                 b.blocksUnwalkable = Words(s.Get("unwalkable")).Select(V3).ToList();
                 b.blocksWalkAbove = Words(s.Get("walkAbove")).Select(V3).ToList();
                 b.blocksSurface = Words(s.Get("surface")).Select(V3).ToList();
@@ -486,7 +488,7 @@ namespace Host
                 {
                     string[] part = child.Split(':');
                     var c = Child(go.transform, part[0]);
-                    if (part[1] == "light") { var l = c.AddComponent<Light>(); l.enabled = false; l.range = 12; }
+                    if (part[1] == "light" || part[1] == "lit") { var l = c.AddComponent<Light>(); l.enabled = part[1] == "lit"; l.range = 12; }
                     else if (part[1] == "particles") c.AddComponent<ParticleSystem>();
                     else if (part[1] == "door") Add<Door>(c);
                 }
