@@ -899,10 +899,13 @@ namespace Host
 
             gui.chatBoxWidth = GameData.Int(data.settings["chatBoxWidth"]);
             gui.chatBoxHeight = GameData.Int(data.settings["chatBoxHeight"]);
-            gui.topButtonHeight = 32;
-            gui.topButtonWidth = 120;
-            gui.designationButtonHeight = 32;
-            gui.designationButtonWidth = 120;
+            // The top bar's three buttons (Design, Structures, Resources), over which a click
+            // does not reach the world.
+            gui.topTotal = 3;
+            gui.topStartY = 32;
+            gui.topButtonWidth = 240;
+            gui.topButtonHeight = 24;
+            gui.topXSpacing = 16;
         }
 
         private int[] Menu(string menu)
