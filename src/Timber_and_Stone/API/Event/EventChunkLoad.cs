@@ -5,7 +5,7 @@ namespace Timber_and_Stone.API.Event
     /// <summary>
     /// Event raised when a chunk is loaded, carrying its coordinate and data.
     /// </summary>
-    class EventChunkLoad : AEvent
+    public class EventChunkLoad : AEvent
     {
         public EventChunkLoad(ChunkData cd, Vector3i co)
         {
