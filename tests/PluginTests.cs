@@ -41,21 +41,11 @@ public class PluginTests
 
     private static byte[] ExamplePlugin { get { return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "plugin.dll")); } }
 
-    /// <summary>A fresh scene in a new temporary working folder, with saves/plugin.dll when given; its first frame run.</summary>
+    /// <summary>A fresh scene, with saves/plugin.dll when given; its first frames run (WorldManager.Start makes the
+    /// plugin manager in the first, which starts in the second).</summary>
     private static GUIManager FreshScene(byte[] plugin)
     {
-        // The game's EventManager is a static singleton: listeners of an earlier scene go with it.
-        typeof(EventManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        string dir = Path.Combine(Path.GetTempPath(), "plugintest-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(dir, "saves"));
-        if (plugin != null)
-            File.WriteAllBytes(Path.Combine(dir, "saves", "plugin.dll"), plugin);
-        Scene.PrepareFolder(dir, Scene.DefaultDataDir);
-        Scene.Build(Scene.DefaultDataDir);
-        Type pluginManager = typeof(GUIManager).Assembly.GetType("PluginManager");
-        if (UnityEngine.Object.FindObjectOfType(pluginManager) == null)
-            new GameObject("PluginManager").AddComponent(pluginManager);
-        EngineLoop.RunFrame();
+        Harness.Start(1, dir => { if (plugin != null) File.WriteAllBytes(Path.Combine(dir, "saves", "plugin.dll"), plugin); }).Frames(2);
         return GUIManager.getInstance();
     }
 
