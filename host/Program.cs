@@ -73,10 +73,11 @@ namespace Host
 
         private static void MoveTo(float x, float y) { Input.SetMousePosition(x, Screen.height - y); }
 
-        /// <summary>Press at (x, y) for one frame, release in the next.</summary>
+        /// <summary>Move to (x, y) for a frame, as a hand does before it clicks; press for one frame, release in the next.</summary>
         public void Click(float x, float y, int button)
         {
             MoveTo(x, y);
+            Frames(1);
             Input.PressMouse(button);
             Frames(1);
             Input.ReleaseMouse(button);
