@@ -55,6 +55,7 @@ namespace Host
         private Transform[] resourceObjects;
         private List<Transform> blockObjects;
         private Transform[] buildObjects;
+        private Transform groundFire;
 
         public SceneBuilder(GameData data) { this.data = data; }
 
@@ -646,7 +647,7 @@ namespace Host
                 typeof(ChunkManager).GetField("half" + crop).SetValue(chunks, Asset(MakeVisualPrefab("Half " + crop, "Crop")));
             }
 
-            chunks.fireObj = MakeFire("Fire", false);
+            chunks.fireObj = groundFire = MakeFire("Fire", false);
             chunks.treeFireObj = MakeFire("TreeFire", true);
         }
 
@@ -735,6 +736,7 @@ namespace Host
             a.type = type;
             a.arrowSpeed = 4;
             a.damageModifier = 1;
+            a.fireObj = groundFire;
             a.destroyBlockParticles = Particles(name + "Particles");
             return Asset(go);
         }
@@ -760,13 +762,13 @@ namespace Host
             var settler = UnitBody("HumanSettler", "ControllableUnit");
             var human = Add<HumanEntity>(settler);
             human.maxHP = 100;
-            human.hitpoints = 100;
             units.humanSettler = Asset(settler);
 
             var merchant = UnitBody("Merchant", "Merchant");
             var m = Add<HumanEntity>(merchant);
             m.maxHP = 100;
             m.hitpoints = 100;
+            m.fatigue = 1;
             units.merchant = Asset(merchant);
             units.merchantMule = Asset(MakeAnimal("Mule", "Mule", "mule"));
 
@@ -777,10 +779,16 @@ namespace Host
             units.cow = Asset(MakeAnimal("Cow", "Sheep", "sheep"));
 
             units.goblinEnemies = Enumerable.Range(0, 7).Select(i => MakeEnemy("Goblin" + i, "Goblin", i, 60 + 15 * i, 8 + 2 * i)).ToArray();
+            // Goblin variant 3 is the archer: it shoots arrows, now and then a fire arrow.
+            Enemy archer = units.goblinEnemies[3].GetComponent<Enemy>();
+            archer.arrowObj = MakeArrow("Goblin3Arrow", "arrow");
+            archer.fireArrowObj = MakeArrow("Goblin3FireArrow", "arrowfire");
             units.mountedGoblin = MakeEnemy("MountedGoblin", "Goblin", 0, 160, 16);
             units.mountedGoblin.GetComponent<Enemy>().mounted = true;
             units.skeletonEnemies = Enumerable.Range(0, 3).Select(i => MakeEnemy("Skeleton" + i, "Skeleton", i, 50 + 10 * i, 8 + i)).ToArray();
             units.necromancer = MakeEnemy("Necromancer", "Necromancer", 0, 200, 12);
+            // The necromancer casts fireballs.
+            units.necromancer.GetComponent<Enemy>().fireArrowObj = MakeArrow("Fireball", "fireball");
             units.wolfEnemies = Enumerable.Range(0, 2).Select(i => MakeEnemy("Wolf" + i, "Wolf", i, 50 + 20 * i, 7 + 2 * i)).ToArray();
             units.spiderEnemies = Enumerable.Range(0, 3).Select(i => MakeEnemy("Spider" + i, "Spider", i, 40 + 40 * i, 6 + 3 * i)).ToArray();
 
@@ -830,8 +838,6 @@ namespace Host
             e.bloodParticles = Particles(name + "Blood");
             e.bloodExplosion = Particles(name + "BloodExplosion");
             e.raiseDeadParticles = Particles(name + "RaiseDead");
-            e.arrowObj = MakeArrow(name + "Arrow", "arrow");
-            e.fireArrowObj = MakeArrow(name + "FireArrow", "firearrow");
             e.goblinFireObj = MakeGoblinFire();
             return Asset(go);
         }

@@ -27,8 +27,9 @@ public static class Harness
     /// Drives the main menu to a running settlement on the smallest map: New Game, the default name,
     /// Small, the land tile nearest the map's middle (Grassland or Forest when there is one), Confirm,
     /// Settle Here, the first good wagon spot, Start Game. Returns with inGame true and 8 settlers.
+    /// A tile test, when given, picks the nearest tile that passes it instead.
     /// </summary>
-    public static ScriptRunner NewGame(int seed = 1)
+    public static ScriptRunner NewGame(int seed = 1, Func<MapData, bool> tile = null)
     {
         ScriptRunner host = Start(seed);
         host.Frames(60);
@@ -36,7 +37,7 @@ public static class Harness
         host.ClickText("Confirm");
         host.ClickText("Small");
         host.Frames(1);
-        host.ClickLandTile();
+        host.ClickLandTile(tile);
         host.ClickText("Confirm");
         host.Frames(1);
         host.ClickText("Settle Here");
