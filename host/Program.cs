@@ -3,7 +3,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 
 namespace Host
@@ -21,11 +20,6 @@ namespace Host
                 else if (args[i] == "--seed") seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
                 else scriptFile = args[i];
             }
-
-            // The game writes and parses numbers with the current culture; one culture keeps its
-            // saves readable everywhere.
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
             TextReader script = scriptFile == null ? Console.In : new StringReader(File.ReadAllText(scriptFile));
             Scene.PrepareFolder(Path.GetFullPath(dir), Scene.DefaultDataDir);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using System;
 
 /// <summary>
@@ -699,6 +700,9 @@ public class Options : AManager<Options>
     public void SaveConfig()
     {
         StreamWriter sw = new StreamWriter("saves/config.sav");
+        // Floats are written in one culture, the one LoadConfig reads them in.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         
         // Two lines per slot, key first then modifier. Enum.GetName gives the name that Enum.Parse
         // expects on load.
@@ -715,8 +719,6 @@ public class Options : AManager<Options>
             sw.WriteLine(toggleOptions[i]);
         }
         
-        // Floats are written with the current culture. Loading under a culture with a different
-        // decimal separator can fail to parse.
         sw.WriteLine(scrollSpeed);
         sw.WriteLine(zoomSpeed);
         sw.WriteLine(rotateSpeed);
@@ -762,6 +764,7 @@ public class Options : AManager<Options>
         // file may be left partial.
         sw.Flush();
         sw.Close();
+        CultureInfo.CurrentCulture = culture;
     }
     
     /// <summary>
@@ -772,6 +775,8 @@ public class Options : AManager<Options>
     public void LoadConfig()
     {
         StreamReader sr = File.OpenText("saves/config.sav");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         
         for (int i = 0; i < keys.Length; i++)
         {
@@ -830,6 +835,7 @@ public class Options : AManager<Options>
         AManager<GUIManager>.getInstance().GetComponent<CraftingQueueWindow>().windowShown = bool.Parse(sr.ReadLine());
 
         sr.Close();
+        CultureInfo.CurrentCulture = culture;
         
         // Runs after the stream is closed, so errors in the apply step cannot leave the file open.
         // ChangeLighting comes after ChangeShadows, so when vertex lighting is on it clears

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Timber_and_Stone;
 using Timber_and_Stone.Event;
 
@@ -207,6 +208,9 @@ public class WorldManager : AManager<WorldManager>
             CreateNewWorld();
         } else {
             controllerObj.GetComponent<ControlPlayer>().MoveToPosition(new Vector3(203, -218, 158));
+            // The save's numbers are read in the culture SaveGame wrote them in.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             // Chunk data is loaded before the managers below read their parts of the save.
             CreateWorldChunks(gameFolder);
             AManager<ResourceManager>.getInstance().LoadGame(gameFolder);
@@ -222,6 +226,7 @@ public class WorldManager : AManager<WorldManager>
             AManager<TimeManager>.getInstance().LoadGame(gameFolder);
             AManager<TimeManager>.getInstance().OnTheHour();
             AManager<UnitManager>.getInstance().LoadGame(gameFolder);
+            CultureInfo.CurrentCulture = culture;
         }
 
         // Random.Range with ints excludes the maximum, so this is 1 or 2. Both chances are set
@@ -584,6 +589,10 @@ public class WorldManager : AManager<WorldManager>
             Directory.CreateDirectory(Path.GetFullPath(".") + Path.DirectorySeparatorChar + "saves" + Path.DirectorySeparatorChar + settlementName  + Path.DirectorySeparatorChar + "backup");
         }
 
+        // The parts write their numbers in one culture, so that any machine reads them back.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+
         // Backups exist only when this settlement was saved before. Copies next to the parts are
         // deleted as each part succeeds; the copies in backup/ are kept.
         if (File.Exists( "saves/" + settlementName + "/cd.sav" )) {
@@ -709,6 +718,7 @@ public class WorldManager : AManager<WorldManager>
 
         // Save our options
         AManager<Options>.getInstance().SaveConfig();
+        CultureInfo.CurrentCulture = culture;
 
         AManager<GUIManager>.getInstance().AddTextLine("Game saved.");
     }
