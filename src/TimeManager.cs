@@ -42,7 +42,7 @@ public class TimeManager : AManager<TimeManager>
         // Random.Range with ints excludes the maximum, so this adds 5 to 17 hours. From hour 8, 8
         // + 17 = 25 wraps to hour 1 of day 2.
         nextAttackHour = hour + UnityEngine.Random.Range(5, 18);
-        while (nextAttackHour > 24)
+        while (nextAttackHour >= 24)
         {
             nextAttackHour -= 24;
             nextAttackDay++;
@@ -50,7 +50,7 @@ public class TimeManager : AManager<TimeManager>
         nextMigrantDay = day;
         // Adds 10 to 23 hours. For example, 8 + 20 = 28 wraps to hour 4 of the next day.
         nextMigrantHour = hour + UnityEngine.Random.Range(10, 24);
-        while (nextMigrantHour > 24)
+        while (nextMigrantHour >= 24)
         {
             nextMigrantHour -= 24;
             nextMigrantDay++;
@@ -356,7 +356,7 @@ public class TimeManager : AManager<TimeManager>
         //schedule again
         nextAttackHour = hour + UnityEngine.Random.Range(2, 18);
         // Days are added to the stored attack day, not to the current day.
-        while (nextAttackHour > 24)
+        while (nextAttackHour >= 24)
         {
             nextAttackHour -= 24;
             nextAttackDay++;
@@ -367,7 +367,7 @@ public class TimeManager : AManager<TimeManager>
         AManager<UnitManager>.getInstance().Migrate(Vector3.zero);
         //schedule again
         nextMigrantHour = hour + UnityEngine.Random.Range(4, 10);
-        while (nextMigrantHour > 24)
+        while (nextMigrantHour >= 24)
         {
             nextMigrantHour -= 24;
             nextMigrantDay++;

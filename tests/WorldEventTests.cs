@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using Host;
 using Timber_and_Stone;
+using Timber_and_Stone.Event;
 using UnityEngine;
 using Xunit;
 
@@ -78,7 +79,10 @@ public class WorldEventTests
         }
         Enemy enemy = um.enemyUnits[0].GetComponent<Enemy>();
 
+        // Damage lands in the frame the attack animation passes 60%, not before.
         Assert.True(host.Until(() => um.playerUnits.Any(u => u.hitpoints < u.maxHP), 1200));
+        Enemy biter = um.enemyUnits.Select(e => e.GetComponent<Enemy>()).Single(e => e.attackHit && e.action == "waiting");
+        Assert.InRange(biter.animation[biter.attackAnim].normalizedTime, 0.6f, 1f);
         Assert.Contains("A " + enemy.unitName + " has been spotted by ", GUI.ScreenText());
     }
 
@@ -98,7 +102,7 @@ public class WorldEventTests
     }
 
     [Fact]
-    public void AMerchantsOfferAcceptedChangesTheStock()
+    public void AMerchantsOfferAcceptedChangesTheStockAndOneDeclinedDoesNot()
     {
         ScriptRunner host = Harness.NewGame(1);
         UnitManager um = UnitManager.getInstance();
@@ -124,10 +128,20 @@ public class WorldEventTests
         Assert.Equal(givenBefore - gui.tradeAmountsGiven.Last(), rm.materials[given]);
         Assert.Equal(1f, Time.timeScale);
         Assert.Contains(merchant, um.visitors);
+
+        // The next offer, 15 seconds on: Decline leaves the stock as it is.
+        int offers = gui.tradeTypesTaken.Count;
+        Assert.True(host.Until(() => gui.tradeWindow && gui.tradeTypesTaken.Count > offers, 900));
+        int[] stock = (int[])rm.materials.Clone();
+        host.Frames(1);
+        host.ClickText("Decline");
+        Assert.False(gui.tradeWindow);
+        Assert.Equal(stock, rm.materials);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
-    public void AMigrantAcceptedJoinsTheSettlement()
+    public void AMigrantAcceptedJoinsTheSettlementAndADeniedOneLeavesByRoad()
     {
         ScriptRunner host = Harness.NewGame(1);
         UnitManager um = UnitManager.getInstance();
@@ -135,9 +149,12 @@ public class WorldEventTests
         Vector3i c = um.playerUnits[0].coordinate.absolute;
         Settlement.Hall(c.x, c.z, 2);
         Settlement.Road(c.x + 3, c.z, 10);
-        ResourceManager.getInstance().AddResource(3, 40); // migrants come only to a settlement with food to spare
+        Vector3 start = Settlement.Over(Settlement.Floor(c.x + 12, c.z));
+        um.Migrate(start); // 43 food for 8 settlers: (8 + 1) x 8.4 is wanted
+        Assert.Empty(um.visitors);
+        ResourceManager.getInstance().AddResource(3, 40);
 
-        um.Migrate(Settlement.Over(Settlement.Floor(c.x + 12, c.z)));
+        um.Migrate(start);
         APlayableEntity migrant = um.visitors.Single().GetComponent<APlayableEntity>();
         Assert.Equal("MigrantFactionController", migrant.faction.GetType().Name);
         Assert.True(host.Until(() => gui.migrant == migrant, 1500));
@@ -151,6 +168,19 @@ public class WorldEventTests
         Assert.DoesNotContain(migrant.transform, um.visitors);
         Assert.IsType<ControlPlayer>(migrant.faction);
         Assert.Equal(9, um.playerUnits.Count);
+        Assert.Contains(migrant.unitName + " is accepted into ", GUI.ScreenText());
+
+        // A second one is denied: it stays a visitor and sets off to leave the map by road.
+        ResourceManager.getInstance().AddResource(3, 10);
+        um.Migrate(start);
+        APlayableEntity second = um.visitors.Single().GetComponent<APlayableEntity>();
+        Assert.True(host.Until(() => gui.migrant == second, 1500));
+        host.Frames(1);
+        host.ClickText("Deny Migrant");
+        Assert.Null(gui.migrant);
+        Assert.DoesNotContain(second, um.playerUnits);
+        Assert.Equal("Leaving map", second.getWhatImDoing().Split(new[] { " > " }, StringSplitOptions.RemoveEmptyEntries)[0]);
+        Assert.Contains(second.unitName + " was denied migration to ", GUI.ScreenText());
     }
 
     [Fact]
@@ -205,5 +235,164 @@ public class WorldEventTests
 
         Assert.True(host.Until(() => cm.GetBlockAt(b) == 80, 60));
         Assert.Equal(count + 2, wm.waterBlocks.Count);
+    }
+
+    // ---- the rules the jobs rest on ----
+
+    public class DeathRecorder : Timber_and_Stone.API.Event.IEventListener
+    {
+        public int deaths;
+        [Timber_and_Stone.API.Event.EventHandler] public void Died(Timber_and_Stone.API.Event.EventDeathPlayableEntity e) { deaths++; }
+    }
+
+    [Fact]
+    public void EachHourFeedsTheSettlersAndMidnightStartsTheNextDayInMoonlight()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        TimeManager tm = TimeManager.getInstance();
+        ResourceManager rm = ResourceManager.getInstance();
+        Assert.True(tm.sunLight.light.enabled);
+        Assert.False(tm.moonLight.light.enabled);
+
+        // The last moments of 23:00 on day 1.
+        tm.time = 23.99f;
+        tm.hour = 23;
+        int food = rm.materials[3];
+        Assert.True(host.Until(() => tm.day == 2, 120));
+        Assert.Equal(0, tm.hour);
+        Assert.Equal("Midnight", tm.timeOfDay);
+        Assert.Equal(food - 2, rm.materials[3]); // round(8 x 8 x 0.025) for the hour
+        host.Frames(1);
+        Assert.Contains("Day 2,   Midnight", GUI.ScreenText());
+        Assert.True(tm.moonLight.light.enabled);
+        Assert.False(tm.sunLight.light.enabled);
+    }
+
+    [Fact]
+    public void AScheduledInvasionComesOnItsHourAndTheNextIsSetWithinTheDay()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        TimeManager tm = TimeManager.getInstance();
+        UnitManager um = UnitManager.getInstance();
+        tm.nextAttackDay = tm.day;
+        tm.nextAttackHour = tm.hour + 1;
+        tm.time = tm.hour + 0.999f;
+        Assert.True(host.Until(() => um.enemyUnits.Count > 0, 60));
+
+        // Hours run 0 to 23: a next attack past the day's end wraps into the next day.
+        EventManager.getInstance().Register(new PluginTests.Denier());
+        for (int i = 0; i < 40; i++)
+        {
+            tm.hour = 22;
+            tm.nextAttackDay = tm.day;
+            tm.PrepareInvasion();
+            Assert.InRange(tm.nextAttackHour, 0, 23);
+            Assert.Equal(tm.nextAttackHour < 22 ? tm.day + 1 : tm.day, tm.nextAttackDay);
+        }
+    }
+
+    [Fact]
+    public void AWoundedSettlerAloneFleesFromEnemies()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        Options.getInstance().toggleOptions[0] = false;
+        // Far from the others, so that no ally's courage counts.
+        APlayableEntity settler = um.playerUnits[0];
+        Vector3i c = settler.coordinate.absolute;
+        settler.transform.position = SmallWorld.Ground(c.x - 40, c.z).world;
+        settler.SquareUp(true);
+        settler.interruptTask();
+        settler.hitpoints = 20; // courage 5 + 20 / 8
+        for (int i = 0; i < 2; i++)
+            um.AddEnemy("skeleton", settler.transform.position + new Vector3(0.4f, 0.5f, 0.2f * i), false, 0);
+
+        Assert.True(host.Until(() => settler.getWhatImDoing().Contains("Running for my life!"), 300));
+        Assert.True(settler.morale < 0);
+    }
+
+    [Fact]
+    public void WhenTheLastSettlerDiesEachDeathIsSentAndTheGameIsOver()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        DeathRecorder deaths = new DeathRecorder();
+        EventManager.getInstance().Register(deaths);
+        Transform wolf = um.AddEnemy("wolf", um.playerUnits[0].transform.position + new Vector3(0, 0.5f, 0), false, 0);
+
+        foreach (APlayableEntity u in um.playerUnits.Skip(1)) u.TakeDamage(wolf, 1000);
+        host.Frames(2);
+        Assert.False(GUIManager.getInstance().gameOver);
+        um.playerUnits[0].TakeDamage(wolf, 1000);
+        host.Frames(2);
+
+        Assert.Equal(8, deaths.deaths);
+        Assert.True(GUIManager.getInstance().gameOver);
+        Assert.Contains("All of your settlers have perished.", GUI.ScreenText());
+    }
+
+    [Fact]
+    public void FireHurtsASettlerStandingInIt()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        ChunkManager cm = ChunkManager.getInstance();
+        APlayableEntity settler = UnitManager.getInstance().playerUnits[0];
+        Vector3i c = settler.coordinate.absolute;
+        // A grass block near the settler, who is made to stand on it.
+        Coordinate grass = Enumerable.Range(-8, 17).SelectMany(dx => Enumerable.Range(-8, 17).Select(dz => Settlement.Floor(c.x + dx, c.z + dz)))
+            .First(f => new[] { 1, 2, 3, 5, 7 }.Contains(cm.GetBlockAt(f)));
+        settler.transform.position = (grass + Vector3i.up).world;
+        settler.SquareUp(true);
+        settler.interruptTask(SmallWorld.Task("TaskWait", 5f));
+        Transform fire = UnityEngine.Object.Instantiate(cm.fireObj, grass.world + new Vector3(0, 0.1f, 0), Quaternion.identity) as Transform;
+        fire.Rotate(new Vector3(-90, 0, 0));
+        fire.GetComponent<Fire>().Init(null);
+        host.Frames(30); // a second
+        Assert.InRange(settler.hitpoints, settler.maxHP - 3, settler.maxHP - 1); // 2 a second
+    }
+
+    [Fact]
+    public void WithoutARoadAtTheMapsEdgeNoMerchantOrMigrantComes()
+    {
+        Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        ResourceManager.getInstance().AddResource(3, 40);
+        Assert.Empty(DesignManager.getInstance().edgeRoads);
+        Assert.Null(um.SpawnMerchant(Vector3.zero));
+        um.Migrate(Vector3.zero);
+        Assert.Empty(um.visitors);
+    }
+
+    [Fact]
+    public void AWildSheepMarkedForHerdingInItsWindowIsLedIntoTheLivestockZone()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        DesignManager dm = DesignManager.getInstance();
+        Vector3i c = um.playerUnits[0].coordinate.absolute;
+        Transform zone = UnityEngine.Object.Instantiate(dm.livestockDesignation, Vector3.zero, Quaternion.identity) as Transform;
+        for (int dx = 0; dx < 3; dx++)
+            for (int dz = 0; dz < 3; dz++)
+            {
+                Coordinate f = Settlement.Floor(c.x + 6 + dx, c.z + dz);
+                zone.GetComponent<LivestockDesignation>().AddBlock(f.chunk, f.block);
+            }
+        dm.AddDesignation(zone, eDesignType.LIVESTOCK);
+        Assert.Single(dm.livestockZones);
+        Assert.True(um.playerUnits[2].setProfession(ProfessionType("Herder")));
+        ResourceManager.getInstance().AddResource(125, 1); // a crook in store: the herder's tool
+        WildFauna sheep = um.AddAnimal("sheep", SmallWorld.Ground(c.x - 4, c.z).world).GetComponent<WildFauna>();
+        host.Frames(2);
+
+        // Clicking the sheep opens its window; Herd marks it.
+        Vector3 p = Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(0, 0.1f, 0));
+        host.Click(p.x, Screen.height - p.y, 0);
+        Assert.Contains("Sheep - Wild", GUI.ScreenText());
+        host.ClickText("Herd");
+        Assert.True(sheep.taggedDomesticated);
+
+        Assert.True(host.Until(() => sheep.domesticated, 3000));
+        Coordinate at = Coordinate.FromWorld(sheep.transform.position);
+        Assert.True(zone.GetComponent<LivestockDesignation>().Contains(at.chunk - Vector3i.up, at.block));
     }
 }
