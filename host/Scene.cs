@@ -852,7 +852,11 @@ namespace Host
             design.roadDesignation = Asset(Selector("RoadDesignation", typeof(RoadDesignation)));
             design.hallDesignation = Asset(Selector("HallDesignation", typeof(HallDesignation)));
             design.livestockDesignation = Asset(Selector("LivestockDesignation", typeof(LivestockDesignation)));
-            design.guardPointSelector = Asset(Selector("GuardPointSelector", typeof(GuardPoint)));
+            // A guard point: its highlight (blue or red while being placed) and the mesh of its radius.
+            var guard = Selector("GuardPointSelector", typeof(GuardPoint));
+            VisualChild(guard.transform, "HIGHLIGHT");
+            VisualChild(guard.transform, "CHUNKMESH");
+            design.guardPointSelector = Asset(guard);
             design.patrolPointSelector = Asset(Selector("PatrolPointSelector", typeof(PatrolSelector)));
             design.debugGizmo = Asset(MakeVisualPrefab("DebugGizmo"));
             foreach (string name in new[] { "buildObject", "buildSelector", "mineObject", "roadObject" })

@@ -395,4 +395,26 @@ public class WorldEventTests
         Coordinate at = Coordinate.FromWorld(sheep.transform.position);
         Assert.True(zone.GetComponent<LivestockDesignation>().Contains(at.chunk - Vector3i.up, at.block));
     }
+
+    [Fact]
+    public void AGuardPointPlacedFromTheMilitaryMenuIsManned()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        DesignManager dm = DesignManager.getInstance();
+        foreach (APlayableEntity u in um.playerUnits) u.preferences["preference.guard"] = true; // "Stand at guard positions."
+        Vector3i c = um.playerUnits[0].coordinate.absolute;
+
+        host.ClickText("Design");
+        host.ClickText("Military");
+        host.ClickText("Guard Positions");
+        Vector3 p = Camera.main.WorldToScreenPoint(SmallWorld.Ground(c.x + 8, c.z + 2).world - new Vector3(0, 0.1f, 0));
+        Input.SetMousePosition(p.x, p.y);
+        host.Frames(3);
+        host.Click(p.x, Screen.height - p.y, 0);
+        GuardPoint guard = dm.guardPositions.Single();
+
+        Assert.True(host.Until(() => um.playerUnits.Any(u => u.getWhatImDoing().Contains("Guarding point")
+            && guard.radiusCoords.Any(r => r + Vector3i.up == u.coordinate)), 2400));
+    }
 }

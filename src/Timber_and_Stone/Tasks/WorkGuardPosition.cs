@@ -40,7 +40,7 @@ namespace Timber_and_Stone.Tasks
 				// Steps one block up so the path targets the space above the radius block.
 				target += new Vector3i(0,1,0);
 				ATask walk = new TaskSmartWalk(unit, start => new TaskGetPathToBlock(start, target, unit.collider));
-				((TaskWalk)walk).onMoveBlock += TriggerOnBlockMove;
+				((TaskSmartWalk)walk).onMoveBlock += TriggerOnBlockMove;
 				yield return walk;
 				// Set after the first walk, so any started leg counts as success.
 				completedSuccessfully = true;
