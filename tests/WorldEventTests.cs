@@ -87,7 +87,7 @@ public class WorldEventTests
     }
 
     [Fact]
-    public void ASettlerFightsBackAndTheEnemyDies()
+    public void ASettlerFightsBackAndTheDeadEnemyIsGathered()
     {
         ScriptRunner host = Harness.NewGame(1);
         UnitManager um = UnitManager.getInstance();
@@ -99,6 +99,15 @@ public class WorldEventTests
         Assert.True(host.Until(() => !wolf.isAlive(), 1200));
         Assert.Equal("dead", wolf.action);
         Assert.Contains("Wolf is slain by ", GUI.ScreenText());
+
+        // The corpse's window: Gather Resources; a forager skins it (hair, fat, hide) and it is gone.
+        host.Frames(30);
+        Vector3 p = Camera.main.WorldToScreenPoint(wolf.transform.position + new Vector3(0, 0.05f, 0));
+        host.Click(p.x, Screen.height - p.y, 0);
+        host.ClickText("Gather Resources");
+        Assert.Contains(wolf.transform, um.gatherableEnemies);
+        Assert.True(host.Until(() => wolf == null, 3000));
+        Assert.Contains(um.playerUnits, u => u.inventory.Quantity(8) > 0);
     }
 
     [Fact]
