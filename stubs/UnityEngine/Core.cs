@@ -134,7 +134,11 @@ namespace UnityEngine
 
         // The host's side: each takes effect at the start of the next frame.
         public static void SetMousePosition(float x, float y) { pendingMouse = new Vector3(x, y, 0); }
-        public static void PressKey(KeyCode key) { pending.Add(() => { if (held.Add(key)) down.Add(key); }); }
+        public static void PressKey(KeyCode key)
+        {
+            pending.Add(() => { if (held.Add(key)) down.Add(key); });
+            if (key == KeyCode.Backspace) pendingText += "\b"; // as typed text, the erase character
+        }
         public static void ReleaseKey(KeyCode key) { pending.Add(() => { if (held.Remove(key)) up.Add(key); }); }
         public static void PressMouse(int button) { PressKey(KeyCode.Mouse0 + button); }
         public static void ReleaseMouse(int button) { ReleaseKey(KeyCode.Mouse0 + button); }
