@@ -73,7 +73,8 @@ namespace Host
 
         private static void MoveTo(float x, float y) { Input.SetMousePosition(x, Screen.height - y); }
 
-        /// <summary>Move to (x, y) for a frame, as a hand does before it clicks; press for one frame, release in the next.</summary>
+        /// <summary>Move to (x, y) for a frame, as a hand does before it clicks; press for one frame, release in the next
+        /// (where a GUI button fires, as the engine's do), and one frame more that draws what the click changed.</summary>
         public void Click(float x, float y, int button)
         {
             MoveTo(x, y);
@@ -81,7 +82,7 @@ namespace Host
             Input.PressMouse(button);
             Frames(1);
             Input.ReleaseMouse(button);
-            Frames(1);
+            Frames(2);
         }
 
         public void Drag(float x1, float y1, float x2, float y2)
