@@ -149,7 +149,12 @@ namespace Host
                 if (value is Object o ? o != null : value != null) continue;
                 if (t == typeof(string)) f.SetValue(c, "");
                 else if (t == typeof(GUIStyle)) f.SetValue(c, new GUIStyle());
-                else if (art && IsArt(t)) f.SetValue(c, Blank(t));
+                else if (art && IsArt(t))
+                {
+                    object blank = Blank(t);
+                    if (blank is Texture tex) tex.name = f.Name; // so that the screen record names what is drawn
+                    f.SetValue(c, blank);
+                }
                 else if (t.IsArray && t.GetArrayRank() == 1 && Serializable(t.GetElementType()))
                 {
                     Array a = Array.CreateInstance(t.GetElementType(), art && IsArt(t.GetElementType()) ? 1 : 0);
@@ -518,12 +523,15 @@ namespace Host
             rts.AddComponent<SSAOEffectDepthCutoff>().enabled = false;
             cp.RTScamera = rts.transform;
 
+            // Each of the three cameras is the main camera while it is the one enabled.
             var full = Child(controller.transform, "FullCamera");
+            full.tag = "MainCamera";
             full.AddComponent<Camera>().enabled = false;
             full.AddComponent<AudioListener>().enabled = false;
             cp.fullCamera = full.transform;
 
             var adventurer = Obj("AdventurerCamera");
+            adventurer.tag = "MainCamera";
             adventurer.AddComponent<Camera>().enabled = false;
             adventurer.AddComponent<AudioListener>().enabled = false;
             adventurer.AddComponent<SSAOEffectDepthCutoff>().enabled = false;
