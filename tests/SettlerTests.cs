@@ -1,0 +1,184 @@
+// The player's handling of one settler on a new game, through the host's scene and the game's GUI:
+// selection and move orders, the unit window (rename, professions, inventory, preferences), the
+// settler window on the unit hotkeys, and first-person control of an adventurer.
+using System;
+using System.Linq;
+using Host;
+using Timber_and_Stone;
+using Timber_and_Stone.Tasks;
+using UnityEngine;
+using Xunit;
+
+public class SettlerTests
+{
+    static ControlPlayer Player { get { return WorldManager.getInstance().controllerObj.GetComponent<ControlPlayer>(); } }
+
+    static APlayableEntity Settler(string name) { return UnitManager.getInstance().playerUnits.First(u => u.unitName == name); }
+
+    static Type GameType(string name) { return typeof(GUIManager).Assembly.GetType(name, true); }
+
+    /// <summary>Left click on the settler's feet as the camera shows them; it is then selected.</summary>
+    static void Select(ScriptRunner host, APlayableEntity unit)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(unit.transform.position);
+        host.Click(s.x, Screen.height - s.y, 0);
+        Assert.Same(unit, Player.selectedObject);
+    }
+
+    /// <summary>One of the entity frame's buttons, from the right: 0 stop, 1 preferences, 2 items, 3 professions, 4 information.</summary>
+    static void FrameButton(ScriptRunner host, int i)
+    {
+        host.Click(Screen.width - 152 - 46 * i + 21, Screen.height - 48 + 21, 0);
+    }
+
+    static bool RunUntil(ScriptRunner host, Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            if (done()) return true;
+            host.Frames(1);
+        }
+        return done();
+    }
+
+    [Fact]
+    public void RenameRefusesABadCharacterAndADuplicateAndAcceptsAGoodName()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity katherine = Settler("Katherine");
+        Select(host, katherine);
+        FrameButton(host, 4);
+        GUIManager gui = GUIManager.getInstance();
+        Rect window = new Rect(gui.unitWindowPosition.x, gui.unitWindowPosition.y, 468, 534);
+
+        Action<string> rename = typed =>
+        {
+            host.Click(window.x + 136, window.y + 93, 0);   // the hidden button over the name
+            host.Click(Screen.width / 2, 150 + 54, 0);      // the name field
+            host.Type(new string('\b', 18) + typed);
+            host.ClickText("Confirm");
+        };
+
+        rename("Kate/");
+        Assert.Equal("Katherine", katherine.unitName);
+        rename("Edith");
+        Assert.Equal("Katherine", katherine.unitName);
+        rename("Kate Ashford");
+        Assert.Equal("Kate Ashford", katherine.unitName);
+        host.Frames(1);
+        Assert.Contains(GUI.lastFrame, e => e.text == "Kate Ashford - Forager");
+    }
+
+    [Fact]
+    public void AProfessionChosenInTheUnitWindowChangesTheWorkTaken()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity katherine = Settler("Katherine");
+        Type infantryTask = GameType("Timber_and_Stone.Tasks.TaskInfantry");
+        Select(host, katherine);
+        FrameButton(host, 3);
+        host.Frames(120);
+        Assert.False(katherine.taskStackContains(infantryTask));
+
+        host.ClickText("Infantry");
+        Assert.Equal("Infantry", katherine.getProfession().getProfessionName());
+        Assert.True(RunUntil(host, () => katherine.taskStackContains(infantryTask), 300));
+    }
+
+    [Fact]
+    public void AWoodChopperChopsTheClosestTreeOnlyWhenItsPreferenceIsOn()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity edith = Settler("Edith");
+        Select(host, edith);
+        FrameButton(host, 1);
+        Assert.False(RunUntil(host, () => edith.taskStackContains(typeof(WorkChopTree)), 300));
+
+        host.ClickText("Independently chop nearest trees.");
+        Assert.True(edith.preferences["preference.chopclosesttree"]);
+        Assert.True(RunUntil(host, () => edith.taskStackContains(typeof(WorkChopTree)), 300));
+    }
+
+    [Fact]
+    public void ARightClickOnTheGroundWalksTheSelectedSettlerThere()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity katherine = Settler("Katherine");
+        Select(host, katherine);
+        ChunkManager cm = ChunkManager.getInstance();
+        // The ground cell three blocks left of her, found as the game finds ground: a Pick straight down.
+        Vector3 above = katherine.transform.position + new Vector3(-3 * cm.voxelSize, 2, 0);
+        Vector3[] pick = cm.Pick(above, Vector3.down);
+        Coordinate target = Coordinate.FromChunkBlock(pick[0], pick[1] + pick[2]);
+        Assert.NotEqual(target, katherine.coordinate);
+
+        Vector3 s = Camera.main.WorldToScreenPoint(target.world - new Vector3(0, cm.voxelSize / 2, 0));
+        Type forcedMove = GameType("Timber_and_Stone.Tasks.TaskForcedMove");
+        host.Click(s.x, Screen.height - s.y, 1);
+        Assert.True(katherine.taskStackContains(forcedMove));
+        Assert.True(RunUntil(host, () => !katherine.taskStackContains(forcedMove), 600));
+        Assert.Equal(target, katherine.coordinate);
+    }
+
+    [Fact]
+    public void AnArchersMainHandChoiceOpensOnItsSlotAndSetsHisArrowPreference()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity kendric = Settler("Kendric Greenwood");
+        Select(host, kendric);
+        FrameButton(host, 2);
+        GUIManager gui = GUIManager.getInstance();
+        host.Click(gui.unitWindowPosition.x + 162 + 132, gui.unitWindowPosition.y + 116 + 12, 0);
+        Assert.Contains(GUI.lastFrame, e => e.text == "<   Arrow Type");
+
+        host.ClickText("Worst Quality");
+        Assert.True(kendric.preferences["inventory.archer.worstarrows"]);
+        Assert.False(kendric.preferences["inventory.archer.bestarrows"]);
+        Assert.DoesNotContain(GUI.lastFrame, e => e.text == "<   Arrow Type");
+    }
+
+    [Fact]
+    public void TheSettlerWindowOpensOnTheHotkeysDragsAndFollowsTheSelection()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        HumanSettlerWindow window = GUIManager.getInstance().GetComponent<HumanSettlerWindow>();
+        Select(host, Settler("Katherine"));
+        host.Key(KeyCode.E);
+        Assert.Same(Settler("Katherine"), window.entity);
+        Assert.Equal(2, window.entityMenu);
+
+        Rect before = window.windowRect;
+        host.Drag(before.x + 200, before.y + 10, before.x + 100, before.y + 300);
+        Assert.Equal(new Vector2(before.x - 100, before.y + 290), new Vector2(window.windowRect.x, window.windowRect.y));
+
+        Select(host, Settler("Tobin"));
+        Assert.Same(Settler("Tobin"), window.entity);
+        Assert.Contains(GUI.lastFrame, e => e.text == "Settler stats: Tobin ");
+    }
+
+    [Fact]
+    public void TakeControlWalksTheAdventurerOnTheKeysAndBackToGameReturnsTheStrategyCamera()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        ControlPlayer player = Player;
+        APlayableEntity katherine = Settler("Katherine");
+        Select(host, katherine);
+        FrameButton(host, 3);
+        host.ClickText("Adventurer");
+        host.ClickText("Take Control");
+        Assert.Same(katherine, player.firstPersonUnit);
+        Assert.True(RunUntil(host, () => katherine.peekTaskStack() is TaskAdventure, 120));
+        Assert.Same(player.adventurerCam.camera, Camera.main);
+
+        Vector3 start = katherine.transform.position;
+        Input.PressKey(KeyCode.W);
+        host.Frames(30);
+        Input.ReleaseKey(KeyCode.W);
+        host.Frames(30);
+        Assert.True(katherine.transform.position.z - start.z > 0.15f);
+
+        host.ClickText("Back to Game");
+        Assert.Null(player.firstPersonUnit);
+        Assert.Same(player.RTScamera.camera, Camera.main);
+    }
+}
