@@ -519,11 +519,13 @@ namespace Host
             cp.RTScamera = rts.transform;
 
             var full = Child(controller.transform, "FullCamera");
+            full.tag = "MainCamera";
             full.AddComponent<Camera>().enabled = false;
             full.AddComponent<AudioListener>().enabled = false;
             cp.fullCamera = full.transform;
 
             var adventurer = Obj("AdventurerCamera");
+            adventurer.tag = "MainCamera";
             adventurer.AddComponent<Camera>().enabled = false;
             adventurer.AddComponent<AudioListener>().enabled = false;
             adventurer.AddComponent<SSAOEffectDepthCutoff>().enabled = false;
