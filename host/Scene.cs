@@ -233,6 +233,18 @@ namespace Host
             var time = Obj("TimeManager");
             var timeManager = Add<TimeManager>(time);
 
+            // The GUI before the controller: GUIManager's OnGUI clears mouseInGUI before ControlPlayer's
+            // draws the selected structure's window, which sets it, so a click on that window is not
+            // also taken as a click on the world.
+            var gui = Obj("GUI");
+            var guiManager = Add<GUIManager>(gui);
+            Add<HumanSettlerWindow>(gui);
+            Add<CraftingQueueWindow>(gui);
+            Add<ResourceWindow>(gui);
+            Add<StorageCapWindow>(gui);
+            Add<ContextWindow>(gui);
+            Add<FPSCounter>(gui);
+
             var controller = MakeController(timeManager);
 
             var chunks = Obj("ChunkManager");
@@ -260,14 +272,6 @@ namespace Host
             var options = Obj("Options");
             var optionsManager = Add<Options>(options);
 
-            var gui = Obj("GUI");
-            var guiManager = Add<GUIManager>(gui);
-            Add<HumanSettlerWindow>(gui);
-            Add<CraftingQueueWindow>(gui);
-            Add<ResourceWindow>(gui);
-            Add<StorageCapWindow>(gui);
-            Add<ContextWindow>(gui);
-            Add<FPSCounter>(gui);
 
             var map = Obj("MapManager");
             Add(map, typeof(MapManager));
@@ -523,7 +527,6 @@ namespace Host
             rts.AddComponent<SSAOEffectDepthCutoff>().enabled = false;
             cp.RTScamera = rts.transform;
 
-            // Each of the three cameras is the main camera while it is the one enabled.
             var full = Child(controller.transform, "FullCamera");
             full.tag = "MainCamera";
             full.AddComponent<Camera>().enabled = false;
