@@ -1,6 +1,7 @@
 // The player's handling of one settler on a new game, through the host's scene and the game's GUI:
 // selection and move orders, the unit window (rename, professions, inventory, preferences), the
-// settler window on the unit hotkeys, and first-person control of an adventurer.
+// settler window on the unit hotkeys, and first-person control of an adventurer; and a click on the
+// selected structure's window, which the release-fired buttons rest on.
 using System;
 using System.Linq;
 using Host;
@@ -180,5 +181,17 @@ public class SettlerTests
         host.ClickText("Back to Game");
         Assert.Null(player.firstPersonUnit);
         Assert.Same(player.RTScamera.camera, Camera.main);
+    }
+
+    [Fact]
+    public void AButtonOnTheSelectedStructuresWindowTakesTheClickInsteadOfTheWorld()
+    {
+        // Buttons fire on the release, after ControlPlayer's Update has read it: the window must have
+        // kept mouseInGUI set from the frame before, or the release deselects the wagon first.
+        ScriptRunner host = Harness.NewGame(1);
+        Assert.IsType<BuildStructure>(Player.selectedObject);
+        host.ClickText("Rename Wagon");
+        Assert.IsType<BuildStructure>(Player.selectedObject);
+        Assert.Contains(GUI.lastFrame, e => e.kind == "TextField" && e.text == "Wagon");
     }
 }
