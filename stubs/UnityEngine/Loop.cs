@@ -153,7 +153,7 @@ namespace UnityEngine
             Physics.Step();
 
             GUI.BeginFrame();
-            foreach (Component c in running) if (Runs(c)) Send(c, "OnGUI");
+            foreach (Component c in running) if (Runs(c)) { Send(c, "OnGUI"); GUI.RunWindows(); }
             GUI.EndFrame();
 
             StepCoroutines(true);
