@@ -480,6 +480,7 @@ namespace Host
                 string[] fuel = Words(s.Get("fuel"));
                 b.coalFuel = fuel.Contains("coal");
                 b.woodFuel = fuel.Contains("wood");
+                b.blacksmith = s.Get("blacksmith") == "true";
                 string[] storage = Words(s.Get("storage", "0 0"));
                 b.storageIndex = GameData.Int(storage[0]);
                 b.storageAmount = GameData.Int(storage[1]);
