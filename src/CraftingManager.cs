@@ -1020,8 +1020,8 @@ public class CraftingManager : AManager<CraftingManager>
                         // surplus is crafted.
                         if (sourceTask.unit != null) sourceTask.unit.interruptTask();
 
-                        // Remove last task in queue.
-                        workQueue.RemoveAt(workQueue.Count - 1);
+                        // Remove last task in queue, unless the interrupt's cleanup already did.
+                        workQueue.Remove(sourceTask);
                     }
 
                 }
