@@ -910,9 +910,8 @@ public partial class GUIManager : AManager<GUIManager>
                     {
                         if (++xIndex >= cManager.craftingQue.Count)
                             break;
-                        if (cManager.craftingQue[xIndex - 1].resource.resourceIndex != resType)
+                        if (cManager.craftingQue[xIndex].resource.resourceIndex != resType)
                         {
-                            --xIndex;
                             break;
                         }
                     }
