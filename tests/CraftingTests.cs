@@ -147,7 +147,7 @@ public class CraftingTests
     }
 
     [Fact]
-    public void MoveUpMovesTheSelectedRunAndWithLeftShiftOneJob()
+    public void TheQueueReorderMovesTheSelectedRunAndWithLeftShiftOneJob()
     {
         ScriptRunner host = Harness.NewGame(8);
         Select(host, "Building", "Wood Planks");
@@ -167,6 +167,13 @@ public class CraftingTests
         host.ClickText("Move Up");
         Input.ReleaseKey(KeyCode.LeftShift);
         Assert.Equal("Wood Planks,Timber,Wood Planks,Wood Planks,Wood Planks,Wood Planks", Queue);
+
+        host.Click(1900, 312, 0);        // the Crafting Queue window: its third row, then Move To Top in its side menu
+        GUI.Drawn row = GUI.lastFrame.Last(e => e.text == "Wood Planks x8");
+        host.Click(row.rect.x + 20, row.rect.y + 8, 0);
+        GUI.Drawn top = GUI.lastFrame.Last(e => e.text == "Move To Top");
+        host.Click(top.rect.x + 20, top.rect.y + 8, 0);
+        Assert.Equal("Wood Planks,Wood Planks,Wood Planks,Wood Planks,Wood Planks,Timber", Queue);
     }
 
     [Fact]
