@@ -150,7 +150,12 @@ namespace Host
                 if (value is Object o ? o != null : value != null) continue;
                 if (t == typeof(string)) f.SetValue(c, "");
                 else if (t == typeof(GUIStyle)) f.SetValue(c, new GUIStyle());
-                else if (art && IsArt(t)) f.SetValue(c, Blank(t));
+                else if (art && IsArt(t))
+                {
+                    object blank = Blank(t);
+                    if (blank is Texture tex) tex.name = f.Name; // so that the screen record names what is drawn
+                    f.SetValue(c, blank);
+                }
                 else if (t.IsArray && t.GetArrayRank() == 1 && Serializable(t.GetElementType()))
                 {
                     Array a = Array.CreateInstance(t.GetElementType(), art && IsArt(t.GetElementType()) ? 1 : 0);
@@ -229,6 +234,18 @@ namespace Host
             var time = Obj("TimeManager");
             var timeManager = Add<TimeManager>(time);
 
+            // The GUI before the controller: GUIManager's OnGUI clears mouseInGUI before ControlPlayer's
+            // draws the selected structure's window, which sets it, so a click on that window is not
+            // also taken as a click on the world.
+            var gui = Obj("GUI");
+            var guiManager = Add<GUIManager>(gui);
+            Add<HumanSettlerWindow>(gui);
+            Add<CraftingQueueWindow>(gui);
+            Add<ResourceWindow>(gui);
+            Add<StorageCapWindow>(gui);
+            Add<ContextWindow>(gui);
+            Add<FPSCounter>(gui);
+
             var controller = MakeController(timeManager);
 
             var chunks = Obj("ChunkManager");
@@ -256,14 +273,6 @@ namespace Host
             var options = Obj("Options");
             var optionsManager = Add<Options>(options);
 
-            var gui = Obj("GUI");
-            var guiManager = Add<GUIManager>(gui);
-            Add<HumanSettlerWindow>(gui);
-            Add<CraftingQueueWindow>(gui);
-            Add<ResourceWindow>(gui);
-            Add<StorageCapWindow>(gui);
-            Add<ContextWindow>(gui);
-            Add<FPSCounter>(gui);
 
             var map = Obj("MapManager");
             Add(map, typeof(MapManager));
@@ -481,6 +490,7 @@ namespace Host
                 string[] fuel = Words(s.Get("fuel"));
                 b.coalFuel = fuel.Contains("coal");
                 b.woodFuel = fuel.Contains("wood");
+                b.blacksmith = s.Get("blacksmith") == "true";
                 string[] storage = Words(s.Get("storage", "0 0"));
                 b.storageIndex = GameData.Int(storage[0]);
                 b.storageAmount = GameData.Int(storage[1]);
@@ -520,11 +530,13 @@ namespace Host
             cp.RTScamera = rts.transform;
 
             var full = Child(controller.transform, "FullCamera");
+            full.tag = "MainCamera";
             full.AddComponent<Camera>().enabled = false;
             full.AddComponent<AudioListener>().enabled = false;
             cp.fullCamera = full.transform;
 
             var adventurer = Obj("AdventurerCamera");
+            adventurer.tag = "MainCamera";
             adventurer.AddComponent<Camera>().enabled = false;
             adventurer.AddComponent<AudioListener>().enabled = false;
             adventurer.AddComponent<SSAOEffectDepthCutoff>().enabled = false;
