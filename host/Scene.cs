@@ -550,8 +550,14 @@ namespace Host
             Visual(destination).enabled = false;
             cp.entityDestination = destination.transform;
 
-            cp.GenericDesignationSelector = Asset(Selector("GenericDesignationSelector", typeof(GenericDesignation)));
-            cp.FarmDesignationSelector = Asset(Selector("FarmDesignationSelector", typeof(FarmDesignation)));
+            // The generic selector is a one-voxel box from its corner, scaled in blocks; the chop
+            // designation takes the trees inside its collider.
+            var generic = Selector("GenericDesignationSelector", typeof(GenericDesignation));
+            var genericBox = generic.AddComponent<BoxCollider>();
+            genericBox.center = new Vector3(0.1f, 0.1f, 0.1f);
+            genericBox.size = new Vector3(0.2f, 0.2f, 0.2f);
+            cp.GenericDesignationSelector = Asset(generic);
+            cp.FarmDesignationSelector = Asset(FarmZone("FarmDesignationSelector"));
             cp.RoadDesignationSelector = Asset(Selector("RoadDesignationSelector", typeof(RoadDesignation)));
             cp.HallDesignationSelector = Asset(Selector("HallDesignationSelector", typeof(HallDesignation)));
             cp.LivestockDesignationSelector = Asset(Selector("LivestockDesignationSelector", typeof(LivestockDesignation)));
@@ -567,6 +573,17 @@ namespace Host
             var go = Prefab(name);
             Visual(go);
             if (script != null) Add(go, script);
+            return go;
+        }
+
+        /// <summary>A farm zone: no blocks yet, a farm tick every 40 seconds, reseeding after harvest.</summary>
+        private static GameObject FarmZone(string name)
+        {
+            var go = Selector(name, typeof(FarmDesignation));
+            var farm = go.GetComponent<FarmDesignation>();
+            farm.farmState = new List<int>();
+            farm.growthRate = 1f;
+            farm.replant = true;
             return go;
         }
 
@@ -842,7 +859,7 @@ namespace Host
         private void MakeDesign(DesignManager design, ControlPlayer cp, Transform accessPoint)
         {
             design.accessPointObj = accessPoint;
-            design.farmDesignation = Asset(Selector("FarmDesignation", typeof(FarmDesignation)));
+            design.farmDesignation = Asset(FarmZone("FarmDesignation"));
             design.roadDesignation = Asset(Selector("RoadDesignation", typeof(RoadDesignation)));
             design.hallDesignation = Asset(Selector("HallDesignation", typeof(HallDesignation)));
             design.livestockDesignation = Asset(Selector("LivestockDesignation", typeof(LivestockDesignation)));
