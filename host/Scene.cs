@@ -413,6 +413,14 @@ namespace Host
                 }
                 objects[i] = Asset(go);
             }
+            // The block a building material makes (the build menu's buildTile): the block of the
+            // same name that it builds, else the first block that it builds.
+            foreach (BlockEntry b in data.blocks)
+            {
+                if (b.id == 0 || b.resource < 0 || b.resource >= objects.Length) continue;
+                var r = objects[b.resource].GetComponent<Resource>();
+                if (r.block == 0 || b.name == r.resourceName) r.block = b.id;
+            }
             return objects;
         }
 
