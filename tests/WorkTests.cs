@@ -8,6 +8,7 @@ using System.Reflection;
 using Host;
 using Timber_and_Stone;
 using Timber_and_Stone.Tasks;
+using Timber_and_Stone.Utility;
 using UnityEngine;
 using Xunit;
 
@@ -153,5 +154,156 @@ public class WorkTests
         Assert.Equal(stone - 2, rm.materials[RawStone]);
         Assert.Contains(pile, crafting.storageStructures);
         Assert.Equal(cap + 80, crafting.GetStorageCap(3));
+    }
+
+    [Fact]
+    public void AFarmZoneIsSownTendedAndHarvested()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        ResourceManager rm = ResourceManager.getInstance();
+        APlayableEntity farmer = Settler("Forager");
+        SetProfession(farmer, "Farmer");
+        int seeds = rm.materials[WheatSeeds];
+        Coordinate block = GrassNearWagon(4, -4);
+
+        host.ClickText("Design");
+        host.ClickText("Farm");
+        host.ClickText("Wheat Seeds");
+        DesignateArea(host, block, block);
+        host.ClickText("Design");
+        FarmDesignation farm = DesignManager.getInstance().farmZones.Single().GetComponent<FarmDesignation>();
+        Assert.Equal(new[] { (Vector3)block.block }, farm.blocks);
+        Assert.Equal(1, farm.crop);
+        farm.growthRate = 80; // a farm tick every half second
+        host.Click(326, 18, 0);
+
+        // Sown (state 0 and up), grown to ripe (-18), then harvested back to unplanted (-99) or resown.
+        bool sown = false, ripe = false;
+        SmallWorld.RunUntil(() =>
+        {
+            int state = farm.farmState[0];
+            sown |= state >= 0;
+            ripe |= state == -18;
+            return ripe && state != -18;
+        }, 60);
+        Assert.True(sown);
+        // Sowing took a seed; the harvest gave at least two back.
+        Assert.True(rm.materials[WheatSeeds] + farmer.inventory.Quantity(WheatSeeds) > seeds);
+    }
+
+    [Fact]
+    public void AHungrySettlerFetchesFoodAndEats()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        ResourceManager rm = ResourceManager.getInstance();
+        APlayableEntity unit = Settler("Miner");
+        int food = rm.materials[Food];
+        unit.hunger = 0.2f;
+
+        bool eating = false;
+        SmallWorld.RunUntil(() => { eating |= unit.getWhatImDoing().Contains("Eating"); return unit.hunger < 0.07f; }, 60);
+        Assert.True(eating);
+        Assert.True(rm.materials[Food] < food);
+    }
+
+    // ---- the rules the jobs rest on ----
+
+    [Fact]
+    public void ABuilderTakesAPlacedStructureBeforeANearerBlockDesignation()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity builder = Settler("Miner");
+        SetProfession(builder, "Builder");
+        Coordinate at = builder.coordinate;
+
+        // A block to build right beside the builder, and a Mining Pile some way off.
+        host.ClickText("Design");
+        host.ClickText("Build");
+        host.ClickText("Raw Stone");
+        Coordinate beside = GroundBlock(at.absolute.x + 1, at.absolute.z);
+        DesignateArea(host, beside, beside);
+        host.ClickText("Design");
+        host.ClickText("Structures");
+        host.ClickText("Storage");
+        host.ClickText("Mining Pile");
+        ClickBlock(host, GrassNearWagon(0, -5));
+        BuildStructure pile = UnityEngine.Object.FindObjectsOfType<BuildStructure>().Single(b => b.structureName == "Mining Pile");
+        Assert.True(Vector3.Distance(pile.transform.position, builder.transform.position) > Vector3.Distance(beside.world, builder.transform.position));
+
+        // The structure pool's offset of -50 ranks the pile first; the block comes after it.
+        string first = null;
+        SmallWorld.RunUntil(() => (first = builder.getWhatImDoing()).Contains("Building"), 30);
+        Assert.Contains("Building Mining Pile", first);
+        SmallWorld.RunUntil(() => builder.getWhatImDoing().Contains("Building Raw Stone"), 60);
+        Assert.True(pile.isBuilt);
+    }
+
+    [Fact]
+    public void FetchingFillsTheInventoryUpToItsWeightLimitAndAnOverweightSettlerEmptiesIt()
+    {
+        SmallWorld.Start();
+        SmallWorld.Settle();
+        ResourceManager rm = ResourceManager.getInstance();
+        rm.AddResource(RawStone, 30);
+        int stock = rm.materials[RawStone];
+        APlayableEntity unit = UnitManager.getInstance().playerUnits[0];
+        unit.inventoryMaxWeight = unit.GetInventoryWeight() + 5.5f;
+
+        // Raw stone weighs 1: five fit under the limit, a sixth would not.
+        ATask fetch = SmallWorld.Task("TaskGetItems", unit, ItemList.Fill(RawStone));
+        unit.interruptTask(fetch);
+        SmallWorld.RunUntil(() => !unit.taskStackContains(fetch));
+        Assert.Equal(5, unit.inventory.Quantity(RawStone));
+        Assert.Equal(stock - 5, rm.materials[RawStone]);
+
+        // At or under the limit the check keeps the load; over it, the load goes back to storage.
+        ATask check = SmallWorld.Task("TaskCheckFreeInvSpace", unit);
+        unit.interruptTask(check);
+        SmallWorld.RunUntil(() => !unit.taskStackContains(check));
+        Assert.True(check.completedSuccessfully);
+        Assert.Equal(5, unit.inventory.Quantity(RawStone));
+
+        unit.inventoryMaxWeight -= 1;
+        check = SmallWorld.Task("TaskCheckFreeInvSpace", unit);
+        unit.interruptTask(check);
+        SmallWorld.RunUntil(() => !unit.taskStackContains(check));
+        Assert.True(check.completedSuccessfully);
+        Assert.Equal(0, unit.inventory.Quantity(RawStone));
+        Assert.Equal(stock, rm.materials[RawStone]);
+    }
+
+    [Fact]
+    public void AFarmZoneOverAnotherIsRefusedAndAHallOrLivestockZoneIsMade()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        DesignManager dm = DesignManager.getInstance();
+        Coordinate a = GrassNearWagon(4, -4), b = GrassNearWagon(5, -3), c = GrassNearWagon(6, -2);
+
+        host.ClickText("Design");
+        host.ClickText("Farm");
+        host.ClickText("Wheat Seeds");
+        DesignateArea(host, a, b);
+        Assert.Single(dm.farmZones);
+        int blocks = dm.farmZones[0].GetComponent<FarmDesignation>().blocks.Count;
+        // A second farm overlapping the first: CheckDuplicateZone finds the shared blocks.
+        DesignateArea(host, b, c);
+        Assert.Single(dm.farmZones);
+        Assert.Contains(GUI.lastFrame, e => e.text != null && e.text.Contains("Farming designations cannot overlap."));
+        Assert.Equal(blocks, dm.farmZones[0].GetComponent<FarmDesignation>().blocks.Count);
+
+        // Hall and livestock zones beside it are made, their blocks flagged.
+        host.ClickText("Farm");
+        host.ClickText("Farm");
+        host.ClickText("Hall");
+        Coordinate h = GrassNearWagon(-4, -4);
+        DesignateArea(host, h, h);
+        Assert.NotNull(dm.hallZone);
+        Assert.True(ChunkManager.getInstance().chunkArray[h.chunk.x, h.chunk.y, h.chunk.z].blocks[h.block.x, h.block.y, h.block.z].isHall);
+        host.ClickText("Hall");
+        host.ClickText("Livestock");
+        Coordinate l = GrassNearWagon(-4, 3);
+        DesignateArea(host, l, l);
+        Assert.Single(dm.livestockZones);
+        Assert.True(ChunkManager.getInstance().chunkArray[l.chunk.x, l.chunk.y, l.chunk.z].blocks[l.block.x, l.block.y, l.block.z].isLivestock);
     }
 }
