@@ -34,11 +34,15 @@ public class WorkTests
         return Coordinate.FromChunkBlock(pick[0], pick[1]);
     }
 
-    /// <summary>Clicks the middle of a block's top face on the screen.</summary>
+    /// <summary>Clicks a block's top face on the far half from the camera: the game's pick, backing off along
+    /// the ray from there, lands in the cell right above the block (the face's normal is up).</summary>
     private static void ClickBlock(ScriptRunner host, Coordinate block)
     {
-        Vector2 p = GuiPoint(block.world + new Vector3(0, ChunkManager.getInstance().voxelSize / 2, 0));
-        host.Click(p.x, p.y, 0);
+        float v = ChunkManager.getInstance().voxelSize;
+        Vector3 away = block.world - Camera.main.transform.position;
+        away.y = 0;
+        Vector2 p = GuiPoint(block.world + new Vector3(0, v / 2, 0) + away.normalized * (0.3f * v));
+        host.Click(Mathf.Round(p.x), Mathf.Round(p.y), 0);
     }
 
     /// <summary>A designation over the blocks from a to b: the first click fixes the corner, the second closes the area.</summary>
@@ -175,7 +179,7 @@ public class WorkTests
         Assert.Equal(new[] { (Vector3)block.block }, farm.blocks);
         Assert.Equal(1, farm.crop);
         farm.growthRate = 80; // a farm tick every half second
-        host.Click(326, 18, 0);
+        Time.timeScale = 4;
 
         // Sown (state 0 and up), grown to ripe (-18), then harvested back to unplanted (-99) or resown.
         bool sown = false, ripe = false;
@@ -204,6 +208,49 @@ public class WorkTests
         SmallWorld.RunUntil(() => { eating |= unit.getWhatImDoing().Contains("Eating"); return unit.hunger < 0.07f; }, 60);
         Assert.True(eating);
         Assert.True(rm.materials[Food] < food);
+    }
+
+    [Fact]
+    public void ATiredSettlerSleepsAndGetsItsStrengthBack()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity unit = Settler("Miner");
+        unit.fatigue = 0.17f; // under the "fatigued" mark (0.175) that a new settler sleeps at
+
+        SmallWorld.RunUntil(() => unit.getWhatImDoing().Contains("Sleeping"), 20);
+        float tired = unit.fatigue;
+        host.Frames(300);
+        Assert.Contains("Sleeping", unit.getWhatImDoing());
+        Assert.True(unit.fatigue > tired, unit.fatigue + " <= " + tired);
+    }
+
+    [Fact]
+    public void ARoadToTheMapEdgeIsAnEdgeRoadAndOneInsideIsNot()
+    {
+        SmallWorld.Start();
+        SmallWorld.Settle();
+        DesignManager dm = DesignManager.getInstance();
+        ControlPlayer cp = WorldManager.getInstance().controllerObj.GetComponent<ControlPlayer>();
+
+        // As ControlPlayer closes a road selection: the area's offsets, then the blocks from its start.
+        Action<Coordinate, int> road = (start, length) =>
+        {
+            Transform box = UnityEngine.Object.Instantiate(cp.GenericDesignationSelector, Vector3.zero, Quaternion.identity) as Transform;
+            dm.lastSize = Vector3.zero;
+            dm.SelectingRoadArea(new Vector3(length, 1, 1), (Vector3)start.chunk + Vector3.up, (Vector3)start.block + Vector3.down, box);
+            dm.CloseRoadSelection((Vector3)start.chunk, (Vector3)start.block, box);
+        };
+        Coordinate inside = SmallWorld.Ground(20, 20) + Vector3i.down;
+        road(inside, 5);
+        Assert.Equal(5, dm.roadCoords.Count);
+        Assert.Empty(dm.edgeRoads);
+        Assert.False(dm.edgeRoadWest);
+
+        Coordinate edge = SmallWorld.Ground(0, 40) + Vector3i.down;
+        road(edge, 4);
+        Assert.Equal(new[] { edge }, dm.edgeRoads);
+        Assert.True(dm.edgeRoadWest);
+        Assert.False(dm.edgeRoadEast || dm.edgeRoadNorth || dm.edgeRoadSouth);
     }
 
     // ---- the rules the jobs rest on ----
