@@ -3,7 +3,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 
 namespace Host
@@ -21,11 +20,6 @@ namespace Host
                 else if (args[i] == "--seed") seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
                 else scriptFile = args[i];
             }
-
-            // The game writes and parses numbers with the current culture; one culture keeps its
-            // saves readable everywhere.
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
             TextReader script = scriptFile == null ? Console.In : new StringReader(File.ReadAllText(scriptFile));
             Scene.PrepareFolder(Path.GetFullPath(dir), Scene.DefaultDataDir);
@@ -73,7 +67,8 @@ namespace Host
 
         private static void MoveTo(float x, float y) { Input.SetMousePosition(x, Screen.height - y); }
 
-        /// <summary>Move to (x, y) for a frame, as a hand does before it clicks; press for one frame, release in the next.</summary>
+        /// <summary>Move to (x, y) for a frame, as a hand does before it clicks; press for one frame, release in the next
+        /// (where a GUI button fires, as the engine's do), and one frame more that draws what the click changed.</summary>
         public void Click(float x, float y, int button)
         {
             MoveTo(x, y);
@@ -81,7 +76,7 @@ namespace Host
             Input.PressMouse(button);
             Frames(1);
             Input.ReleaseMouse(button);
-            Frames(1);
+            Frames(2);
         }
 
         public void Drag(float x1, float y1, float x2, float y2)

@@ -203,7 +203,7 @@ public partial class GUIManager : AManager<GUIManager> {
         if(GUI.Button(new Rect(xStart+28, 5f, 27f, 26f), string.Empty, blankButtonStyle)) {
             if(Time.timeScale==0)
                 AddTextLine("Game Resumed.", null);
-            else if(Time.timeScale==3) {
+            else if(Time.timeScale==2) {
                 AddTextLine("Game Speed: Normal", null);
             }
             Time.timeScale=1f;
