@@ -85,6 +85,11 @@ public class WorkTests
         return (IDictionary)Field(Field(DesignManager.getInstance(), "minePool"), "blocks");
     }
 
+    private static IDictionary BuildPool()
+    {
+        return (IDictionary)Field(Field(DesignManager.getInstance(), "buildPool"), "blocks");
+    }
+
     private static IDictionary ChopQueue()
     {
         return (IDictionary)Field(Field(TerrainObjectManager.getInstance(), "chopQue"), "trees");
@@ -267,8 +272,11 @@ public class WorkTests
         host.ClickText("Design");
         host.ClickText("Build");
         host.ClickText("Raw Stone");
-        Coordinate beside = GroundBlock(at.absolute.x + 1, at.absolute.z);
+        // (a neighbour that no window, such as the wagon's, covers on the screen)
+        Coordinate beside = new[] { 1, -1 }.SelectMany(d => new[] { GroundBlock(at.absolute.x + d, at.absolute.z), GroundBlock(at.absolute.x, at.absolute.z + d) })
+            .First(c => !GUI.lastFrame.Any(e => e.kind == "Box" && e.rect.Contains(GuiPoint(c.world))));
         DesignateArea(host, beside, beside);
+        Assert.Single(BuildPool());
         host.ClickText("Design");
         host.ClickText("Structures");
         host.ClickText("Storage");
