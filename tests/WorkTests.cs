@@ -57,7 +57,7 @@ public class WorkTests
         return Coordinate.FromWorld(CraftingManager.getInstance().storageStructures.First(s => s.tag == "Wagon").transform.position);
     }
 
-    /// <summary>The nearest grass column to the wagon, at least three blocks off, with air above and nothing standing on it.</summary>
+    /// <summary>The ground block at an offset from the wagon (on this seed's map, grass with air above).</summary>
     private static Coordinate GrassNearWagon(int dx, int dz)
     {
         Coordinate w = WagonBlock();
