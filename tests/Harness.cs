@@ -14,6 +14,11 @@ public static class Harness
     {
         // The game's EventManager is a static singleton: listeners of an earlier scene go with it.
         typeof(EventManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // So are the pathfinder's queue and worker threads: requests of an earlier scene are dropped.
+        object queue = typeof(EventManager).Assembly.GetType("Timber_and_Stone.Pathfinder")
+            .GetField("pathfinderQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var pending = (System.Collections.ICollection)queue.GetType().GetField("queue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queue);
+        lock (pending) pending.GetType().GetMethod("Clear").Invoke(pending, null);
         string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dir, "saves"));
         if (prepare != null) prepare(dir);
