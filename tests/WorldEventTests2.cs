@@ -1,0 +1,65 @@
+// More of what the world does by itself and what the player does against it: hunting, taming and
+// slaughter, patrols, the ballista, doors smashed by enemies.
+using System;
+using System.Linq;
+using Host;
+using Timber_and_Stone;
+using UnityEngine;
+using Xunit;
+
+public class WorldEventTests2
+{
+    private static Type ProfessionType(string name) { return typeof(APlayableEntity).Assembly.GetType("Timber_and_Stone.Profession.Human." + name, true); }
+
+    [Fact]
+    public void AForagerHuntsAWildBoarWithAKnife()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        APlayableEntity hunter = um.playerUnits[3];
+        Assert.True(hunter.setProfession(ProfessionType("Forager")));
+        hunter.preferences["preference.hunt.boar"] = true;
+        hunter.preferences["inventory.forager.bow"] = false;
+        ResourceManager.getInstance().AddResource(60, 1); // a knife in store
+        Vector3i c = hunter.coordinate.absolute;
+        WildFauna boar = um.AddAnimal("boar", SmallWorld.Ground(c.x + 5, c.z).world).GetComponent<WildFauna>();
+
+        Assert.True(host.Until(() => hunter.getWhatImDoing().Contains("Hunting Boar"), 600));
+        Assert.True(host.Until(() => boar == null, 4000));
+        Assert.True(hunter.inventory.Quantity(3) >= 3); // pork: 2 + 1 and the rolls
+    }
+
+    [Fact]
+    public void ATamedSheepMarkedForSlaughterInItsWindowIsSlaughteredByTheHerder()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        DesignManager dm = DesignManager.getInstance();
+        Vector3i c = um.playerUnits[0].coordinate.absolute;
+        Transform zone = UnityEngine.Object.Instantiate(dm.livestockDesignation, Vector3.zero, Quaternion.identity) as Transform;
+        for (int dx = 0; dx < 3; dx++)
+            for (int dz = 0; dz < 3; dz++)
+            {
+                Coordinate f = Settlement.Floor(c.x + 6 + dx, c.z + dz);
+                zone.GetComponent<LivestockDesignation>().AddBlock(f.chunk, f.block);
+            }
+        dm.AddDesignation(zone, eDesignType.LIVESTOCK);
+        APlayableEntity herder = um.playerUnits[2];
+        Assert.True(herder.setProfession(ProfessionType("Herder")));
+        ResourceManager.getInstance().AddResource(60, 1); // a knife in store
+        ResourceManager.getInstance().AddResource(125, 1); // and a crook
+        WildFauna sheep = um.AddAnimal("sheep", SmallWorld.Ground(c.x + 7, c.z + 1).world).GetComponent<WildFauna>();
+        sheep.domesticated = true;
+        host.Frames(2);
+
+        Vector3 p = Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(0, 0.1f, 0));
+        host.Click(p.x, Screen.height - p.y, 0);
+        Assert.Contains("Sheep - Domesticated", GUI.ScreenText());
+        host.ClickText("Slaughter");
+        Assert.True(sheep.slaughter);
+
+        Assert.True(host.Until(() => herder.getWhatImDoing().Contains("Slaughtering Sheep"), 1200));
+        Assert.True(host.Until(() => sheep == null, 4000));
+        Assert.True(herder.inventory.Quantity(124) >= 4); // wool
+    }
+}
