@@ -30,10 +30,14 @@ public class WorldEventTests2
     }
 
     [Fact]
-    public void ATamedSheepMarkedForSlaughterInItsWindowIsSlaughteredByTheHerder()
+    public void TheHerderSlaughtersATamedSheepMarkedInItsWindowAndFillsATrough()
     {
         ScriptRunner host = Harness.NewGame(1);
         UnitManager um = UnitManager.getInstance();
+        ResourceManager rm = ResourceManager.getInstance();
+        // A tamed sheep in a livestock zone, marked for slaughter in its window.
+        APlayableEntity herder = um.playerUnits[2];
+        Assert.True(herder.setProfession(ProfessionType("Herder")));
         DesignManager dm = DesignManager.getInstance();
         Vector3i c = um.playerUnits[0].coordinate.absolute;
         Transform zone = UnityEngine.Object.Instantiate(dm.livestockDesignation, Vector3.zero, Quaternion.identity) as Transform;
@@ -44,8 +48,6 @@ public class WorldEventTests2
                 zone.GetComponent<LivestockDesignation>().AddBlock(f.chunk, f.block);
             }
         dm.AddDesignation(zone, eDesignType.LIVESTOCK);
-        APlayableEntity herder = um.playerUnits[2];
-        Assert.True(herder.setProfession(ProfessionType("Herder")));
         ResourceManager.getInstance().AddResource(60, 1); // a knife in store
         ResourceManager.getInstance().AddResource(125, 1); // and a crook
         WildFauna sheep = um.AddAnimal("sheep", SmallWorld.Ground(c.x + 7, c.z + 1).world).GetComponent<WildFauna>();
@@ -61,5 +63,26 @@ public class WorldEventTests2
         Assert.True(host.Until(() => herder.getWhatImDoing().Contains("Slaughtering Sheep"), 1200));
         Assert.True(host.Until(() => sheep == null, 4000));
         Assert.True(herder.inventory.Quantity(124) >= 4); // wool
+
+        // A trough put down as its Furniture button puts it, and built.
+        ControlPlayer cp = WorldManager.getInstance().controllerObj.GetComponent<ControlPlayer>();
+        cp.designType = eDesignType.STRUCTURE;
+        cp.buildObj = rm.buildObjects[19];
+        cp.StartDesigning();
+        BuildStructure trough = null;
+        for (int x = 600; trough == null; x += 40)
+        {
+            Input.SetMousePosition(x, Screen.height - 600);
+            host.Frames(2);
+            BuildStructure b = cp.currentSelectBox.GetComponent<BuildStructure>();
+            if (b.canBuild) { host.Click(x, 600, 0); trough = b; }
+        }
+        trough.consumedResources = true;
+        trough.Build(1000f);
+        Assert.Contains(trough, CraftingManager.getInstance().troughStructures);
+        rm.AddResource(40, 30); // wheat
+        int wheat = rm.materials[40];
+        Assert.True(host.Until(() => trough.fuelLevel > 0.9f, 3000));
+        Assert.Equal(wheat - 20, rm.materials[40]); // 0.05 a wheat: the empty trough takes 20
     }
 }
