@@ -569,7 +569,7 @@ namespace Host
             cp.HallDesignationSelector = Asset(Selector("HallDesignationSelector", typeof(HallDesignation)));
             cp.LivestockDesignationSelector = Asset(Selector("LivestockDesignationSelector", typeof(LivestockDesignation)));
             cp.targetBox = Asset(Selector("TargetBox", null));
-            cp.patrolBox = Asset(Selector("PatrolBox", typeof(PatrolSelector)));
+            cp.patrolBox = Asset(PatrolMarker("PatrolBox"));
             cp.buildObj = buildObjects[0];
             cp.topHeight = 4.7f;
             return controller;
@@ -580,6 +580,16 @@ namespace Host
             var go = Prefab(name);
             Visual(go);
             if (script != null) Add(go, script);
+            return go;
+        }
+
+        /// <summary>A patrol point marker: its line to the next point is a flat line mesh in a child.</summary>
+        private static GameObject PatrolMarker(string name)
+        {
+            var go = Selector(name, typeof(PatrolSelector));
+            var line = VisualChild(go.transform, "line");
+            Add(line, GameType("FlatLineRenderer"));
+            go.GetComponent<PatrolSelector>().line = line.transform;
             return go;
         }
 
@@ -869,7 +879,7 @@ namespace Host
             VisualChild(guard.transform, "HIGHLIGHT");
             VisualChild(guard.transform, "CHUNKMESH");
             design.guardPointSelector = Asset(guard);
-            design.patrolPointSelector = Asset(Selector("PatrolPointSelector", typeof(PatrolSelector)));
+            design.patrolPointSelector = Asset(PatrolMarker("PatrolPointSelector"));
             design.debugGizmo = Asset(MakeVisualPrefab("DebugGizmo"));
             foreach (string name in new[] { "buildObject", "buildSelector", "mineObject", "roadObject" })
             {
