@@ -85,4 +85,33 @@ public class WorldEventTests2
         Assert.True(host.Until(() => trough.fuelLevel > 0.9f, 3000));
         Assert.Equal(wheat - 20, rm.materials[40]); // 0.05 a wheat: the empty trough takes 20
     }
+
+    [Fact]
+    public void APatrolRouteDrawnFromTheMilitaryMenuIsWalkedByASoldier()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        DesignManager dm = DesignManager.getInstance();
+        Vector3i c = um.playerUnits[0].coordinate.absolute;
+
+        host.ClickText("Design");
+        host.ClickText("Military");
+        host.ClickText("Patrol Routes");
+        foreach (int dx in new[] { 2, 6 })
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(SmallWorld.Ground(c.x + dx, c.z - 3).world - new Vector3(0, 0.12f, 0));
+            Input.SetMousePosition(p.x, p.y);
+            host.Frames(3);
+            host.Click(p.x, Screen.height - p.y, 0);
+        }
+        host.ClickText("Done");
+        PatrolRoute route = dm.patrolRoutes.Single();
+        Assert.Equal(2, route.patrolPoints.Count);
+
+        // A soldier takes the route's one post and walks from point to point.
+        APlayableEntity soldier = um.playerUnits.First(u => u.getProfession().getProfessionName() == "Infantry");
+        soldier.preferences["preference.patrol"] = true; // "Walk patrol routes."
+        Assert.True(host.Until(() => soldier.getWhatImDoing().Contains("Patrolling"), 1200));
+        Assert.True(host.Until(() => route.patrolPoints.Any(pt => Vector3.Distance(soldier.coordinate.absolute, pt.coordinate.absolute) < 1.5f), 2400));
+    }
 }
