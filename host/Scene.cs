@@ -501,7 +501,14 @@ namespace Host
                     var c = Child(go.transform, part[0]);
                     if (part[1] == "light" || part[1] == "lit") { var l = c.AddComponent<Light>(); l.enabled = part[1] == "lit"; l.range = 12; }
                     else if (part[1] == "particles") c.AddComponent<ParticleSystem>();
-                    else if (part[1] == "door") Add<Door>(c);
+                    else if (part[1] == "door")
+                    {
+                        // The door's trigger: its two blocks, reaching half a block to either side, where units and enemies meet it.
+                        Add<Door>(c);
+                        BoxCollider t = Box(c, new Vector3(0.4f, 0.4f, 0.4f));
+                        t.center = new Vector3(0, 0.2f, 0);
+                        t.isTrigger = true;
+                    }
                 }
                 if (s.Get("audio") == "true") go.AddComponent<AudioSource>().clip = Blank<AudioClip>();
                 if (s.Get("animation") == "true") go.AddComponent<Animation>();

@@ -114,4 +114,38 @@ public class WorldEventTests2
         Assert.True(host.Until(() => soldier.getWhatImDoing().Contains("Patrolling"), 1200));
         Assert.True(host.Until(() => route.patrolPoints.Any(pt => Vector3.Distance(soldier.coordinate.absolute, pt.coordinate.absolute) < 1.5f), 2400));
     }
+
+    [Fact]
+    public void AnEnemyBesideADoorSmashesIt()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        Options.getInstance().toggleOptions[0] = false; // no pause when an enemy is spotted
+        // A door put down as its Doors button puts it, and built.
+        ControlPlayer cp = WorldManager.getInstance().controllerObj.GetComponent<ControlPlayer>();
+        cp.designType = eDesignType.STRUCTURE;
+        cp.buildObj = ResourceManager.getInstance().buildObjects[8];
+        cp.StartDesigning();
+        BuildStructure door = null;
+        for (int x = 600; door == null; x += 40)
+        {
+            Input.SetMousePosition(x, Screen.height - 600);
+            host.Frames(2);
+            BuildStructure b = cp.currentSelectBox.GetComponent<BuildStructure>();
+            if (b.canBuild) { host.Click(x, 600, 0); door = b; }
+        }
+        door.consumedResources = true;
+        door.Build(1000f);
+        host.Frames(2);
+        Door hinge = door.transform.Find("HingeObject").GetComponent<Door>();
+        Assert.True(hinge.isBuilt);
+
+        // A skeleton walking on the block beside the door stops and smashes it.
+        Coordinate at = Coordinate.FromChunkBlock(door.startingChunk, door.startingBlock);
+        Enemy skeleton = um.AddEnemy("skeleton", (at + new Vector3i(1, 0, 0)).world, false, 0).GetComponent<Enemy>();
+        Assert.True(host.Until(() => skeleton.smashDoor, 600));
+        Assert.Equal("breaking", skeleton.action);
+        Assert.True(host.Until(() => door.health <= 0, 3000));
+        Assert.Equal(0, ChunkManager.getInstance().GetBlockAt(at));
+    }
 }
