@@ -148,4 +148,20 @@ public class WorldEventTests2
         Assert.True(host.Until(() => door.health <= 0, 3000));
         Assert.Equal(0, ChunkManager.getInstance().GetBlockAt(at));
     }
+
+    [Fact]
+    public void ARichSettlementsNightInvasionCanBeTheNecromancer()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        Options.getInstance().toggleOptions[0] = false;
+        ResourceManager.getInstance().wealth = 25000; // the top tier: at night types 2 to 5
+        UnityEngine.Random.InitState(0); // this invasion's rolls: type 5
+        Assert.Equal(1, um.Invade(true));
+        Enemy necromancer = um.GetNecromancer().GetComponent<Enemy>();
+        Assert.Single(um.enemyUnits);
+        Assert.True(Mathf.Max(Mathf.Abs(necromancer.transform.position.x), Mathf.Abs(necromancer.transform.position.z)) > WorldManager.getInstance().GetEdgePosition() - 0.5f);
+        // It raises skeletons from the ground beside it.
+        Assert.True(host.Until(() => um.enemyUnits.Any(e => e.tag == "Skeleton"), 1200));
+    }
 }
