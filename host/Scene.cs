@@ -423,6 +423,14 @@ namespace Host
                 }
                 objects[i] = Asset(go);
             }
+            // The block a building material makes (the build menu's buildTile): the block of the
+            // same name that it builds, else the first block that it builds.
+            foreach (BlockEntry b in data.blocks)
+            {
+                if (b.id == 0 || b.resource < 0 || b.resource >= objects.Length) continue;
+                var r = objects[b.resource].GetComponent<Resource>();
+                if (r.block == 0 || b.name == r.resourceName) r.block = b.id;
+            }
             return objects;
         }
 
@@ -570,8 +578,14 @@ namespace Host
             Visual(destination).enabled = false;
             cp.entityDestination = destination.transform;
 
-            cp.GenericDesignationSelector = Asset(Selector("GenericDesignationSelector", typeof(GenericDesignation)));
-            cp.FarmDesignationSelector = Asset(Selector("FarmDesignationSelector", typeof(FarmDesignation)));
+            // The generic selector is a one-voxel box from its corner, scaled in blocks; the chop
+            // designation takes the trees inside its collider.
+            var generic = Selector("GenericDesignationSelector", typeof(GenericDesignation));
+            var genericBox = generic.AddComponent<BoxCollider>();
+            genericBox.center = new Vector3(0.1f, 0.1f, 0.1f);
+            genericBox.size = new Vector3(0.2f, 0.2f, 0.2f);
+            cp.GenericDesignationSelector = Asset(generic);
+            cp.FarmDesignationSelector = Asset(FarmZone("FarmDesignationSelector"));
             cp.RoadDesignationSelector = Asset(Selector("RoadDesignationSelector", typeof(RoadDesignation)));
             cp.HallDesignationSelector = Asset(Selector("HallDesignationSelector", typeof(HallDesignation)));
             cp.LivestockDesignationSelector = Asset(Selector("LivestockDesignationSelector", typeof(LivestockDesignation)));
@@ -597,6 +611,17 @@ namespace Host
             var line = VisualChild(go.transform, "line");
             Add(line, GameType("FlatLineRenderer"));
             go.GetComponent<PatrolSelector>().line = line.transform;
+            return go;
+        }
+
+        /// <summary>A farm zone: no blocks yet, a farm tick every 40 seconds, reseeding after harvest.</summary>
+        private static GameObject FarmZone(string name)
+        {
+            var go = Selector(name, typeof(FarmDesignation));
+            var farm = go.GetComponent<FarmDesignation>();
+            farm.farmState = new List<int>();
+            farm.growthRate = 1f;
+            farm.replant = true;
             return go;
         }
 
@@ -881,7 +906,7 @@ namespace Host
         private void MakeDesign(DesignManager design, ControlPlayer cp, Transform accessPoint)
         {
             design.accessPointObj = accessPoint;
-            design.farmDesignation = Asset(Selector("FarmDesignation", typeof(FarmDesignation)));
+            design.farmDesignation = Asset(FarmZone("FarmDesignation"));
             design.roadDesignation = Asset(Selector("RoadDesignation", typeof(RoadDesignation)));
             design.hallDesignation = Asset(Selector("HallDesignation", typeof(HallDesignation)));
             design.livestockDesignation = Asset(Selector("LivestockDesignation", typeof(LivestockDesignation)));
