@@ -509,7 +509,14 @@ namespace Host
                     var c = Child(go.transform, part[0]);
                     if (part[1] == "light" || part[1] == "lit") { var l = c.AddComponent<Light>(); l.enabled = part[1] == "lit"; l.range = 12; }
                     else if (part[1] == "particles") c.AddComponent<ParticleSystem>();
-                    else if (part[1] == "door") Add<Door>(c);
+                    else if (part[1] == "door")
+                    {
+                        // The door's trigger: its two blocks, reaching half a block to either side, where units and enemies meet it.
+                        Add<Door>(c);
+                        BoxCollider t = Box(c, new Vector3(0.4f, 0.4f, 0.4f));
+                        t.center = new Vector3(0, 0.2f, 0);
+                        t.isTrigger = true;
+                    }
                 }
                 if (s.Get("audio") == "true") go.AddComponent<AudioSource>().clip = Blank<AudioClip>();
                 if (s.Get("animation") == "true") go.AddComponent<Animation>();
@@ -583,7 +590,7 @@ namespace Host
             cp.HallDesignationSelector = Asset(Selector("HallDesignationSelector", typeof(HallDesignation)));
             cp.LivestockDesignationSelector = Asset(Selector("LivestockDesignationSelector", typeof(LivestockDesignation)));
             cp.targetBox = Asset(Selector("TargetBox", null));
-            cp.patrolBox = Asset(Selector("PatrolBox", typeof(PatrolSelector)));
+            cp.patrolBox = Asset(PatrolMarker("PatrolBox"));
             cp.buildObj = buildObjects[0];
             cp.topHeight = 4.7f;
             return controller;
@@ -594,6 +601,16 @@ namespace Host
             var go = Prefab(name);
             Visual(go);
             if (script != null) Add(go, script);
+            return go;
+        }
+
+        /// <summary>A patrol point marker: its line to the next point is a flat line mesh in a child.</summary>
+        private static GameObject PatrolMarker(string name)
+        {
+            var go = Selector(name, typeof(PatrolSelector));
+            var line = VisualChild(go.transform, "line");
+            Add(line, GameType("FlatLineRenderer"));
+            go.GetComponent<PatrolSelector>().line = line.transform;
             return go;
         }
 
@@ -826,6 +843,10 @@ namespace Host
             units.necromancer = MakeEnemy("Necromancer", "Necromancer", 0, 200, 12);
             // The necromancer casts fireballs.
             units.necromancer.GetComponent<Enemy>().fireArrowObj = MakeArrow("Fireball", "fireball");
+            // Its staff in the right hand glows (particles) while it raises the dead.
+            var staff = VisualChild(units.necromancer.GetComponent<Enemy>().weaponBoneR, "Staff");
+            staff.AddComponent<ParticleSystem>();
+            units.necromancer.GetComponent<Enemy>().weaponR = staff.transform;
             units.wolfEnemies = Enumerable.Range(0, 2).Select(i => MakeEnemy("Wolf" + i, "Wolf", i, 50 + 20 * i, 7 + 2 * i)).ToArray();
             units.spiderEnemies = Enumerable.Range(0, 3).Select(i => MakeEnemy("Spider" + i, "Spider", i, 40 + 40 * i, 6 + 3 * i)).ToArray();
 
@@ -894,7 +915,7 @@ namespace Host
             VisualChild(guard.transform, "HIGHLIGHT");
             VisualChild(guard.transform, "CHUNKMESH");
             design.guardPointSelector = Asset(guard);
-            design.patrolPointSelector = Asset(Selector("PatrolPointSelector", typeof(PatrolSelector)));
+            design.patrolPointSelector = Asset(PatrolMarker("PatrolPointSelector"));
             design.debugGizmo = Asset(MakeVisualPrefab("DebugGizmo"));
             foreach (string name in new[] { "buildObject", "buildSelector", "mineObject", "roadObject" })
             {
