@@ -520,9 +520,39 @@ namespace Host
                 }
                 if (s.Get("audio") == "true") go.AddComponent<AudioSource>().clip = Blank<AudioClip>();
                 if (s.Get("animation") == "true") go.AddComponent<Animation>();
+                if (s.Get("tag") == "Ballista") MakeBallista(go);
                 objects[s.slot] = Asset(go);
             }
             return objects;
+        }
+
+        /// <summary>
+        /// The ballista's parts. The barrel sits on a mount turned (x to y, y to z, z to x) so that
+        /// the barrel's rest rotation, (0, 0, 270) as the settings panel sets it, points the bolt to
+        /// the front (+z, away from the operator's stand), its local y is the vertical axis of the
+        /// horizontal slider and its local z the axis of the tilt. On the barrel, the target zone: a
+        /// trigger box that reports enemies where the bolt flies (the barrel's -x), so it follows the
+        /// aim. Then the selection highlight, the bolt prefab, and blank materials and sounds.
+        /// </summary>
+        private void MakeBallista(GameObject go)
+        {
+            var ballista = Add<Ballista>(go);
+            var mount = Child(go.transform, "Mount", new Vector3(0, 0.32f, 0));
+            mount.transform.localRotation = new Quaternion(0.5f, 0.5f, 0.5f, 0.5f);
+            ballista.barrel = Child(mount.transform, "Barrel").transform;
+            ballista.barrel.localRotation = Quaternion.Euler(0, 0, 270);
+            var trigger = VisualChild(ballista.barrel, "TargetZone");
+            trigger.transform.localPosition = new Vector3(-2.2f, 0, 0);
+            Box(trigger, new Vector3(4f, 1f, 1.6f)).isTrigger = true;
+            Add<TriggerZone>(trigger);
+            ballista.trigger = trigger.transform;
+            ballista.highlight = VisualChild(go.transform, "Highlight").transform;
+            ballista.highlight.renderer.enabled = false;
+            ballista.ammoObj = MakeArrow("BallistaBolt", "ballistabolt");
+            ballista.targetMaterial = Blank<Material>();
+            ballista.highlightMaterial = Blank<Material>();
+            ballista.loadSFX = Blank<AudioClip>();
+            ballista.fireSFX = Blank<AudioClip>();
         }
 
         // ------------------------------------------------------------------------------------
