@@ -10,28 +10,6 @@ using Xunit;
 
 public class BallistaTests
 {
-    /// <summary>Starts placing a structure as its structures-menu button does, clicks the first spot where it can stand, and ends its build.</summary>
-    static BuildStructure PlaceBuilt(ScriptRunner host, int slot)
-    {
-        ControlPlayer cp = AManager<WorldManager>.getInstance().controllerObj.GetComponent<ControlPlayer>();
-        cp.designType = eDesignType.STRUCTURE;
-        cp.buildObj = AManager<ResourceManager>.getInstance().buildObjects[slot];
-        cp.StartDesigning();
-        for (int y = 400; y < 900; y += 40)
-            for (int x = 600; x < 1400; x += 40)
-            {
-                Input.SetMousePosition(x, Screen.height - y);
-                host.Frames(2);
-                BuildStructure b = cp.currentSelectBox.GetComponent<BuildStructure>();
-                if (!b.canBuild) continue;
-                host.Click(x, y, 0);
-                b.consumedResources = true;
-                b.Build(1000f);
-                return b;
-            }
-        throw new InvalidOperationException("no spot for " + cp.buildObj.name);
-    }
-
     [Fact]
     public void AnOperatedBallistaFiresAtAnEnemyInRange()
     {
@@ -40,7 +18,7 @@ public class BallistaTests
         Options.getInstance().toggleOptions[0] = false; // no pause when an enemy is spotted
         int slot = Array.FindIndex(AManager<ResourceManager>.getInstance().buildObjects, o => o != null && o.tag == "Ballista");
         Assert.Contains(slot, AManager<GUIManager>.getInstance().indexesSiegecraft);
-        BuildStructure built = PlaceBuilt(host, slot);
+        BuildStructure built = CraftingTests.PlaceBuilt(host, slot);
         Assert.True(built.isBuilt);
         Ballista ballista = built.GetComponent<Ballista>();
         ballista.autoReload = true;

@@ -36,7 +36,7 @@ public class CraftingTests
     }
 
     /// <summary>Places a structure and ends its build as a finished build ends (paid for, Build reaching 1).</summary>
-    static BuildStructure PlaceBuilt(ScriptRunner host, int slot)
+    internal static BuildStructure PlaceBuilt(ScriptRunner host, int slot)
     {
         BuildStructure b = Place(host, slot);
         b.consumedResources = true;

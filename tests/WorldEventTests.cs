@@ -13,6 +13,21 @@ public static class Settlement
     /// <summary>The ground block under the empty cell over absolute block (x, z).</summary>
     public static Coordinate Floor(int x, int z) { return SmallWorld.Ground(x, z) + Vector3i.down; }
 
+    /// <summary>A 3 x 3 livestock zone six blocks east of absolute block c, added as the design menu adds it.</summary>
+    public static Transform LivestockZone(Vector3i c)
+    {
+        DesignManager dm = DesignManager.getInstance();
+        Transform zone = UnityEngine.Object.Instantiate(dm.livestockDesignation, Vector3.zero, Quaternion.identity) as Transform;
+        for (int dx = 0; dx < 3; dx++)
+            for (int dz = 0; dz < 3; dz++)
+            {
+                Coordinate f = Floor(c.x + 6 + dx, c.z + dz);
+                zone.GetComponent<LivestockDesignation>().AddBlock(f.chunk, f.block);
+            }
+        dm.AddDesignation(zone, eDesignType.LIVESTOCK);
+        return zone;
+    }
+
     /// <summary>A hall of (2r+1)^2 ground blocks around absolute block (x, z), made as the hall selector makes it.</summary>
     public static void Hall(int x, int z, int r)
     {
@@ -379,14 +394,7 @@ public class WorldEventTests
         UnitManager um = UnitManager.getInstance();
         DesignManager dm = DesignManager.getInstance();
         Vector3i c = um.playerUnits[0].coordinate.absolute;
-        Transform zone = UnityEngine.Object.Instantiate(dm.livestockDesignation, Vector3.zero, Quaternion.identity) as Transform;
-        for (int dx = 0; dx < 3; dx++)
-            for (int dz = 0; dz < 3; dz++)
-            {
-                Coordinate f = Settlement.Floor(c.x + 6 + dx, c.z + dz);
-                zone.GetComponent<LivestockDesignation>().AddBlock(f.chunk, f.block);
-            }
-        dm.AddDesignation(zone, eDesignType.LIVESTOCK);
+        Transform zone = Settlement.LivestockZone(c);
         Assert.Single(dm.livestockZones);
         Assert.True(um.playerUnits[2].setProfession(ProfessionType("Herder")));
         ResourceManager.getInstance().AddResource(125, 1); // a crook in store: the herder's tool

@@ -38,16 +38,8 @@ public class WorldEventTests2
         // A tamed sheep in a livestock zone, marked for slaughter in its window.
         APlayableEntity herder = um.playerUnits[2];
         Assert.True(herder.setProfession(ProfessionType("Herder")));
-        DesignManager dm = DesignManager.getInstance();
         Vector3i c = um.playerUnits[0].coordinate.absolute;
-        Transform zone = UnityEngine.Object.Instantiate(dm.livestockDesignation, Vector3.zero, Quaternion.identity) as Transform;
-        for (int dx = 0; dx < 3; dx++)
-            for (int dz = 0; dz < 3; dz++)
-            {
-                Coordinate f = Settlement.Floor(c.x + 6 + dx, c.z + dz);
-                zone.GetComponent<LivestockDesignation>().AddBlock(f.chunk, f.block);
-            }
-        dm.AddDesignation(zone, eDesignType.LIVESTOCK);
+        Settlement.LivestockZone(c);
         ResourceManager.getInstance().AddResource(60, 1); // a knife in store
         ResourceManager.getInstance().AddResource(125, 1); // and a crook
         WildFauna sheep = um.AddAnimal("sheep", SmallWorld.Ground(c.x + 7, c.z + 1).world).GetComponent<WildFauna>();
