@@ -79,6 +79,13 @@ namespace Host
             Frames(2);
         }
 
+        /// <summary>Moves the mouse to (x, y) for a frame, with no button: the mouse axes give the move.</summary>
+        public void Move(float x, float y)
+        {
+            MoveTo(x, y);
+            Frames(1);
+        }
+
         public void Drag(float x1, float y1, float x2, float y2)
         {
             MoveTo(x1, y1);
@@ -120,6 +127,7 @@ namespace Host
             {
                 case "frames": Frames(int.Parse(a[0], CultureInfo.InvariantCulture)); break;
                 case "click": Click(F(a[0]), F(a[1]), 0); break;
+                case "move": Move(F(a[0]), F(a[1])); break;
                 case "rclick": Click(F(a[0]), F(a[1]), 1); break;
                 case "drag": Drag(F(a[0]), F(a[1]), F(a[2]), F(a[3])); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), a[0], true)); break;

@@ -178,9 +178,42 @@ public class SettlerTests
         host.Frames(30);
         Assert.True(katherine.transform.position.z - start.z > 0.15f);
 
+        host.Key(KeyCode.Tab);   // the cancel key frees the cursor, which mouse-look holds in the middle
         host.ClickText("Back to Game");
         Assert.Null(player.firstPersonUnit);
         Assert.Same(player.RTScamera.camera, Camera.main);
+    }
+
+    [Fact]
+    public void AnAdventurerLookingAtAWeaponRackOpensItsEquipmentOnTheGridKeyAndAStepClosesIt()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        BuildStructure rack = CraftingTests.PlaceBuilt(host, 14);   // a Weapon Rack, storage 6
+        APlayableEntity katherine = Settler("Katherine");
+        Select(host, katherine);
+        // Sent to the ground two blocks in front of the rack (south of it: she looks north when she takes control).
+        ChunkManager cm = ChunkManager.getInstance();
+        Vector3[] pick = cm.Pick(rack.transform.position + new Vector3(0, 2, -2 * cm.voxelSize), Vector3.down);
+        Coordinate front = Coordinate.FromChunkBlock(pick[0], pick[1] + pick[2]);
+        Vector3 s = Camera.main.WorldToScreenPoint(front.world - new Vector3(0, cm.voxelSize / 2, 0));
+        host.Click(s.x, Screen.height - s.y, 1);
+        Assert.True(RunUntil(host, () => katherine.coordinate == front, 600));
+        FrameButton(host, 3);
+        host.ClickText("Adventurer");
+        Vector2 mouse = GUI.lastFrame.Last(e => e.text == "Take Control").rect.center;
+        host.ClickText("Take Control");
+        Assert.True(RunUntil(host, () => katherine.peekTaskStack() is TaskAdventure, 120));
+
+        GUIManager gui = GUIManager.getInstance();
+        host.Key(KeyCode.G);   // looking level, over the rack
+        Assert.Null(gui.adventureStorage);
+        host.Move(mouse.x, mouse.y + 40);   // mouse-look 48 degrees down, to the rack under the cursor
+        host.Key(KeyCode.G);
+        Assert.Same(rack.transform, gui.adventureStorage);
+        Assert.Contains(GUI.lastFrame, e => e.text == "Katherine ( Adventurer ) Equipment");
+
+        host.Key(KeyCode.W);
+        Assert.Null(gui.adventureStorage);
     }
 
     [Fact]

@@ -93,7 +93,8 @@ namespace UnityEngine
         private static string typed = "", pendingText = "";
         private static bool reset;
 
-        public static Vector3 mousePosition { get { return mouse; } }
+        /// <summary>While Screen.lockCursor holds, the cursor stands in the middle of the screen; the mouse axes still move.</summary>
+        public static Vector3 mousePosition { get { return Screen.lockCursor ? new Vector3(Screen.width / 2, Screen.height / 2, 0) : mouse; } }
         public static string inputString { get { return reset ? "" : typed; } }
         public static bool anyKey { get { return !reset && held.Count > 0; } }
         public static bool anyKeyDown { get { return !reset && down.Count > 0; } }
@@ -165,6 +166,7 @@ namespace UnityEngine
         {
             held.Clear(); down.Clear(); up.Clear(); pending.Clear();
             mouse = lastMouse = pendingMouse = Vector3.zero;
+            Screen.lockCursor = false;
             typed = pendingText = "";
             reset = false;
         }
