@@ -71,8 +71,7 @@ namespace Host
         /// (where a GUI button fires, as the engine's do), and one frame more that draws what the click changed.</summary>
         public void Click(float x, float y, int button)
         {
-            MoveTo(x, y);
-            Frames(1);
+            Move(x, y);
             Input.PressMouse(button);
             Frames(1);
             Input.ReleaseMouse(button);

@@ -59,6 +59,18 @@ public class CraftingTests
         host.Click(d.rect.x + 20, d.rect.y + 8, 0);
     }
 
+    /// <summary>Seed 8's settlement with five crafts of Wood Planks (10 planks) and one of Timber queued through the crafting menu.</summary>
+    static ScriptRunner QueuePlanksAndTimber()
+    {
+        ScriptRunner host = Harness.NewGame(8);
+        Select(host, "Building", "Wood Planks");
+        host.ClickText("Add 10 to Queue");
+        Select(host, "Building", "Timber");
+        host.ClickText("Add 1 to Queue");
+        host.Frames(1);
+        return host;
+    }
+
     static void RunUntil(ScriptRunner host, Func<bool> done, int frames)
     {
         for (int i = 0; i < frames && !done(); i += 50) host.Frames(50);
@@ -149,12 +161,7 @@ public class CraftingTests
     [Fact]
     public void TheQueueReorderMovesTheSelectedRunAndWithLeftShiftOneJob()
     {
-        ScriptRunner host = Harness.NewGame(8);
-        Select(host, "Building", "Wood Planks");
-        host.ClickText("Add 10 to Queue");
-        Select(host, "Building", "Timber");
-        host.ClickText("Add 1 to Queue");
-        host.Frames(1);
+        ScriptRunner host = QueuePlanksAndTimber();
         Assert.Equal("Wood Planks,Wood Planks,Wood Planks,Wood Planks,Wood Planks,Timber", Queue);
 
         ClickQueueRow(host, "Timber");
@@ -179,12 +186,7 @@ public class CraftingTests
     [Fact]
     public void RemoveFromQueueTakesTheSelectedRunOnly()
     {
-        ScriptRunner host = Harness.NewGame(8);
-        Select(host, "Building", "Wood Planks");
-        host.ClickText("Add 10 to Queue");
-        Select(host, "Building", "Timber");
-        host.ClickText("Add 1 to Queue");
-        host.Frames(1);
+        ScriptRunner host = QueuePlanksAndTimber();
         ClickQueueRow(host, "Wood Planks x10");
         host.ClickText("Remove from Queue");
         Assert.Equal("Timber", Queue);

@@ -32,6 +32,20 @@ public class SettlerTests
         host.Click(Screen.width - 152 - 46 * i + 21, Screen.height - 48 + 21, 0);
     }
 
+    /// <summary>The ground cell under a point, found as the game finds ground: a Pick straight down.</summary>
+    static Coordinate GroundBelow(Vector3 above)
+    {
+        Vector3[] pick = ChunkManager.getInstance().Pick(above, Vector3.down);
+        return Coordinate.FromChunkBlock(pick[0], pick[1] + pick[2]);
+    }
+
+    /// <summary>A right click on the ground cell as the camera shows it: a move order for the selected settler.</summary>
+    static void OrderMove(ScriptRunner host, Coordinate target)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(target.world - new Vector3(0, ChunkManager.getInstance().voxelSize / 2, 0));
+        host.Click(s.x, Screen.height - s.y, 1);
+    }
+
     static bool RunUntil(ScriptRunner host, Func<bool> done, int frames)
     {
         for (int i = 0; i < frames; i++)
@@ -106,16 +120,12 @@ public class SettlerTests
         ScriptRunner host = Harness.NewGame(1);
         APlayableEntity katherine = Settler("Katherine");
         Select(host, katherine);
-        ChunkManager cm = ChunkManager.getInstance();
-        // The ground cell three blocks left of her, found as the game finds ground: a Pick straight down.
-        Vector3 above = katherine.transform.position + new Vector3(-3 * cm.voxelSize, 2, 0);
-        Vector3[] pick = cm.Pick(above, Vector3.down);
-        Coordinate target = Coordinate.FromChunkBlock(pick[0], pick[1] + pick[2]);
+        // The ground cell three blocks left of her.
+        Coordinate target = GroundBelow(katherine.transform.position + new Vector3(-3 * ChunkManager.getInstance().voxelSize, 2, 0));
         Assert.NotEqual(target, katherine.coordinate);
 
-        Vector3 s = Camera.main.WorldToScreenPoint(target.world - new Vector3(0, cm.voxelSize / 2, 0));
         Type forcedMove = GameType("Timber_and_Stone.Tasks.TaskForcedMove");
-        host.Click(s.x, Screen.height - s.y, 1);
+        OrderMove(host, target);
         Assert.True(katherine.taskStackContains(forcedMove));
         Assert.True(RunUntil(host, () => !katherine.taskStackContains(forcedMove), 600));
         Assert.Equal(target, katherine.coordinate);
@@ -192,11 +202,8 @@ public class SettlerTests
         APlayableEntity katherine = Settler("Katherine");
         Select(host, katherine);
         // Sent to the ground two blocks in front of the rack (south of it: she looks north when she takes control).
-        ChunkManager cm = ChunkManager.getInstance();
-        Vector3[] pick = cm.Pick(rack.transform.position + new Vector3(0, 2, -2 * cm.voxelSize), Vector3.down);
-        Coordinate front = Coordinate.FromChunkBlock(pick[0], pick[1] + pick[2]);
-        Vector3 s = Camera.main.WorldToScreenPoint(front.world - new Vector3(0, cm.voxelSize / 2, 0));
-        host.Click(s.x, Screen.height - s.y, 1);
+        Coordinate front = GroundBelow(rack.transform.position + new Vector3(0, 2, -2 * ChunkManager.getInstance().voxelSize));
+        OrderMove(host, front);
         Assert.True(RunUntil(host, () => katherine.coordinate == front, 600));
         FrameButton(host, 3);
         host.ClickText("Adventurer");
