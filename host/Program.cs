@@ -45,7 +45,7 @@ namespace Host
     }
 
     /// <summary>
-    /// Runs the script commands of the host: frames, click, rclick, drag, key, type, screen, quit.
+    /// Runs the script commands of the host: frames, click, rclick, move, wheel, drag, key, type, screen, quit.
     /// GUI points have their origin at the top left of the screen, as the GUI's do; the engine's
     /// mouse has its origin at the bottom left.
     /// </summary>
@@ -82,6 +82,18 @@ namespace Host
         public void Move(float x, float y)
         {
             MoveTo(x, y);
+            Frames(1);
+        }
+
+        /// <summary>Turns the wheel N notches (negative up) with the mouse at (x, y), a key held with it when given,
+        /// and one frame more that draws the result.</summary>
+        public void Wheel(float x, float y, float notches, KeyCode held = KeyCode.None)
+        {
+            Move(x, y);
+            if (held != KeyCode.None) Input.PressKey(held);
+            Input.ScrollWheel(notches);
+            Frames(1);
+            if (held != KeyCode.None) Input.ReleaseKey(held);
             Frames(1);
         }
 
@@ -128,8 +140,9 @@ namespace Host
                 case "click": Click(F(a[0]), F(a[1]), 0); break;
                 case "move": Move(F(a[0]), F(a[1])); break;
                 case "rclick": Click(F(a[0]), F(a[1]), 1); break;
+                case "wheel": Wheel(F(a[0]), F(a[1]), F(a[2]), a.Length > 3 ? K(a[3]) : KeyCode.None); break;
                 case "drag": Drag(F(a[0]), F(a[1]), F(a[2]), F(a[3])); break;
-                case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), a[0], true)); break;
+                case "key": Key(K(a[0])); break;
                 case "type": Type(rest); break;
                 case "screen": output.WriteLine(GUI.ScreenText()); output.Flush(); break;
                 case "quit": quit = true; break;
@@ -138,5 +151,6 @@ namespace Host
         }
 
         private static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+        private static KeyCode K(string s) { return (KeyCode)Enum.Parse(typeof(KeyCode), s, true); }
     }
 }

@@ -106,6 +106,19 @@ public class CraftingTests
     }
 
     [Fact]
+    public void TheWheelOverTheToolsListScrollsItToTheCrookBelowItsView()
+    {
+        ScriptRunner host = Harness.NewGame(8);
+        host.ClickText("Resources");
+        host.ClickText("Tools");
+        host.Wheel(560, 300, 9);         // nine notches down, over the list
+        host.ClickText("Crook");
+        host.ClickText("Add 1 to Queue");
+        host.Frames(1);
+        Assert.Equal("Crook", Queue);
+    }
+
+    [Fact]
     public void ACraftWithoutItsIngredientsStaysQueuedAndTheStockIsLeftAlone()
     {
         ScriptRunner host = Harness.NewGame(8);

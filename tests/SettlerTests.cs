@@ -229,7 +229,10 @@ public class SettlerTests
         // Buttons fire on the release, after ControlPlayer's Update has read it: the window must have
         // kept mouseInGUI set from the frame before, or the release deselects the wagon first.
         ScriptRunner host = Harness.NewGame(1);
-        Assert.IsType<BuildStructure>(Player.selectedObject);
+        BuildStructure wagon = CraftingManager.getInstance().storageStructures.First(s => s.tag == "Wagon");
+        Vector3 p = Camera.main.WorldToScreenPoint(wagon.transform.position + new Vector3(0, 0.1f, 0));
+        host.Click(p.x, Screen.height - p.y, 0);
+        Assert.Same(wagon, Player.selectedObject);
         host.ClickText("Rename Wagon");
         Assert.IsType<BuildStructure>(Player.selectedObject);
         Assert.Contains(GUI.lastFrame, e => e.kind == "TextField" && e.text == "Wagon");

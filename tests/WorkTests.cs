@@ -328,6 +328,20 @@ public class WorkTests
     }
 
     [Fact]
+    public void ASecondDesignationMadeRightAfterTheFirstCoversOnlyItsOwnArea()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        DesignManager dm = DesignManager.getInstance();
+        host.ClickText("Design");
+        host.ClickText("Livestock");
+        DesignateArea(host, GrassNearWagon(-4, 3), GrassNearWagon(-4, 4));
+        // The release of the click that closed the first zone starts no second one: this one is just its own 2 blocks.
+        DesignateArea(host, GrassNearWagon(-4, 6), GrassNearWagon(-4, 7));
+        Assert.Equal(2, dm.livestockZones.Count);
+        Assert.Equal(2, dm.livestockZones[1].GetComponent<LivestockDesignation>().blocks.Count);
+    }
+
+    [Fact]
     public void AFarmZoneOverAnotherIsRefusedAndAHallOrLivestockZoneIsMade()
     {
         ScriptRunner host = Harness.NewGame(1);

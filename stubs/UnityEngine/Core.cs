@@ -91,6 +91,7 @@ namespace UnityEngine
         private static readonly List<Action> pending = new List<Action>();
         private static Vector3 mouse, lastMouse, pendingMouse;
         private static string typed = "", pendingText = "";
+        private static float wheel, pendingWheel;
         private static bool reset;
 
         /// <summary>While Screen.lockCursor holds, the cursor stands in the middle of the screen; the mouse axes still move.</summary>
@@ -111,7 +112,8 @@ namespace UnityEngine
         /// <summary>Keys held this frame and pressed this frame, for the GUI's key events.</summary>
         internal static IEnumerable<KeyCode> keysDown { get { return reset ? Enumerable.Empty<KeyCode>() : down; } }
 
-        /// <summary>The mouse axes move with the mouse (a tenth of its pixels); the arrow keys give Horizontal and Vertical.</summary>
+        /// <summary>The mouse axes move with the mouse (a tenth of its pixels), the wheel a tenth a notch (positive up);
+        /// the arrow keys give Horizontal and Vertical.</summary>
         public static float GetAxis(string axis)
         {
             if (reset) return 0f;
@@ -119,13 +121,15 @@ namespace UnityEngine
             {
                 case "Mouse X": return (mouse.x - lastMouse.x) * 0.1f;
                 case "Mouse Y": return (mouse.y - lastMouse.y) * 0.1f;
+                case "Mouse ScrollWheel": return -wheel * 0.1f;
                 case "Horizontal": return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
                 case "Vertical": return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
                 default: return 0f;
             }
         }
         public static float GetAxisRaw(string axis) { return GetAxis(axis); }
-        public static void ResetInputAxes() { reset = true; }
+        /// <summary>Blanks this frame's input; what is held counts as released, and letting it go gives no Up.</summary>
+        public static void ResetInputAxes() { reset = true; held.Clear(); }
 
         private static KeyCode KeyFromName(string name)
         {
@@ -145,11 +149,15 @@ namespace UnityEngine
         public static void PressMouse(int button) { PressKey(KeyCode.Mouse0 + button); }
         public static void ReleaseMouse(int button) { ReleaseKey(KeyCode.Mouse0 + button); }
         public static void TypeText(string text) { pendingText += text; }
+        /// <summary>Turns the wheel for the next frame: notches down, negative up.</summary>
+        public static void ScrollWheel(float notches) { pendingWheel = notches; }
 
         internal static void BeginFrame()
         {
             lastMouse = mouse;
             mouse = pendingMouse;
+            wheel = pendingWheel;
+            pendingWheel = 0;
             foreach (Action a in pending) a();
             pending.Clear();
             typed = pendingText;
@@ -166,6 +174,7 @@ namespace UnityEngine
         {
             held.Clear(); down.Clear(); up.Clear(); pending.Clear();
             mouse = lastMouse = pendingMouse = Vector3.zero;
+            wheel = pendingWheel = 0;
             Screen.lockCursor = false;
             typed = pendingText = "";
             reset = false;
