@@ -2662,7 +2662,7 @@ public partial class ChunkManager : AManager<ChunkManager>
 			startBlock.y = 0;
 		}
 		
-		Vector3 chunkSize = new Vector3(32, 32, 32);
+		Vector3 chunkSize = new Vector3(32, 1, 32);
 		
 		List<Vector3> converted = new List<Vector3>( targetChunks.Length );
 
@@ -2688,8 +2688,8 @@ public partial class ChunkManager : AManager<ChunkManager>
 			}
 
 			// Targets are turned into the same startChunk-relative block space the nodes live in.
-			// Each chunk step counts as 32 blocks; y chunks count as single layers because
-			// chunkSize here is 32 on every axis but y already holds chunk offsets.
+			// Each x or z chunk step counts as 32 blocks; y chunks count as single layers, as
+			// normalizeCoordinates and the node steps take them.
 			converted.Add(cTargetBlock + Vector3.Scale(cTargetChunk-startChunk, chunkSize));
 		}
 

@@ -79,7 +79,7 @@ public class WorldEventTests2
     }
 
     [Fact]
-    public void APatrolRouteDrawnFromTheMilitaryMenuIsWalkedByASoldier()
+    public void APatrolRouteDrawnFromTheMilitaryMenuOverTwoHeightsDrawsItsLinesAndIsWalkedByASoldier()
     {
         ScriptRunner host = Harness.NewGame(1);
         UnitManager um = UnitManager.getInstance();
@@ -89,9 +89,9 @@ public class WorldEventTests2
         host.ClickText("Design");
         host.ClickText("Military");
         host.ClickText("Patrol Routes");
-        foreach (int dx in new[] { 2, 6 })
+        foreach (int dz in new[] { -3, 3 }) // seed 1: ground 2 layers higher at dz 3
         {
-            Vector3 p = Camera.main.WorldToScreenPoint(SmallWorld.Ground(c.x + dx, c.z - 3).world - new Vector3(0, 0.12f, 0));
+            Vector3 p = Camera.main.WorldToScreenPoint(SmallWorld.Ground(c.x + 2, c.z + dz).world - new Vector3(0, 0.12f, 0));
             Input.SetMousePosition(p.x, p.y);
             host.Frames(3);
             host.Click(p.x, Screen.height - p.y, 0);
@@ -99,6 +99,9 @@ public class WorldEventTests2
         host.ClickText("Done");
         PatrolRoute route = dm.patrolRoutes.Single();
         Assert.Equal(2, route.patrolPoints.Count);
+        Assert.NotEqual(route.patrolPoints[0].coordinate.absolute.y, route.patrolPoints[1].coordinate.absolute.y);
+        // Each point's line to the next (the loop's too) is drawn.
+        Assert.All(route.patrolPoints, pt => Assert.NotEmpty(pt.markerObj.GetComponent<PatrolSelector>().line.GetComponent<MeshFilter>().mesh.vertices));
 
         // A soldier takes the route's one post and walks from point to point.
         APlayableEntity soldier = um.playerUnits.First(u => u.getProfession().getProfessionName() == "Infantry");
