@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using Host;
 using Timber_and_Stone;
+using Timber_and_Stone.Blocks;
 using Timber_and_Stone.Tasks;
 using Timber_and_Stone.Utility;
 using UnityEngine;
@@ -14,7 +15,7 @@ using Xunit;
 
 public class WorkTests
 {
-    private const int Dirt = 0, RawStone = 1, WoodLogs = 2, Food = 3, WheatSeeds = 33;
+    private const int Dirt = 0, RawStone = 1, WoodLogs = 2, Food = 3, Sand = 4, WheatSeeds = 33;
 
     // ---- helpers: terrain under the camera, settlers by profession ----
 
@@ -118,6 +119,37 @@ public class WorkTests
         Assert.Equal((int)ETileType.Air, cm.GetBlockAt(block));
         Assert.Empty(MinePool());
         Assert.Equal(dirt + 1, rm.materials[Dirt]);
+    }
+
+    [Fact]
+    public void MinedSandShowsAsSandAndASandBuildFromTheChooserIsBuilt()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        ResourceManager rm = ResourceManager.getInstance();
+        ChunkManager cm = ChunkManager.getInstance();
+        SetProfession(Settler("Forager"), "Builder");
+        Coordinate block = GrassNearWagon(4, -4);
+        cm.SetBlock(block.chunk, block.block, BlockProperties.BlockSand);
+
+        host.ClickText("Design");
+        host.ClickText("Dig / Mine");
+        DesignateArea(host, block, block);
+        host.ClickText("Design");
+        SmallWorld.RunUntil(() => rm.materials[Sand] > 0, 60);
+        host.Click(212, 13, 0);          // the Resources window's maximise button
+        host.Click(198, 81, 0);          // its Raw Materials section
+        Assert.Contains(GUI.lastFrame, e => e.text == "Sand");
+        host.Click(212, 13, 0);          // closed again: the chooser's row is the last "Sand" drawn
+
+        // The chooser's Sand row, over a grass block.
+        Coordinate ground = GrassNearWagon(4, -2);
+        host.ClickText("Design");
+        host.ClickText("Build");
+        host.ClickText("Sand");
+        DesignateArea(host, ground, ground);
+        Assert.Equal(new[] { ground + Vector3i.up }, BuildPool().Keys.Cast<Coordinate>());
+        host.ClickText("Design");
+        SmallWorld.RunUntil(() => cm.GetBlockAt(ground + Vector3i.up) == BlockProperties.BlockSand.getID(), 60);
     }
 
     [Fact]
