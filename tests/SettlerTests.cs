@@ -149,6 +149,25 @@ public class SettlerTests
     }
 
     [Fact]
+    public void AnArcherOnBestQualityTakesTheBetterArrowsAndOneOnWorstQualityTheWeaker()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        APlayableEntity best = Settler("Kendric Greenwood"), worst = Settler("Katherine");
+        worst.setProfession(GameType("Timber_and_Stone.Profession.Human.Archer"));
+        worst.preferences["inventory.archer.bestarrows"] = false;     // as the Worst Quality choice sets them
+        worst.preferences["inventory.archer.worstarrows"] = true;
+        ResourceManager.getInstance().AddResource(87, 5);              // Stone Tipped Arrows
+        ResourceManager.getInstance().AddResource(91, 5);              // Steel Tipped Arrows
+
+        ATask[] equip = { SmallWorld.Task("TaskMilitaryEquip", best), SmallWorld.Task("TaskMilitaryEquip", worst) };
+        best.interruptTask(equip[0]);
+        worst.interruptTask(equip[1]);
+        Assert.True(RunUntil(host, () => !best.taskStackContains(equip[0]) && !worst.taskStackContains(equip[1]), 1200));
+        Assert.Equal(91, best.weaponR.GetComponent<Resource>().resourceIndex);
+        Assert.Equal(87, worst.weaponR.GetComponent<Resource>().resourceIndex);
+    }
+
+    [Fact]
     public void TheSettlerWindowOpensOnTheHotkeysDragsAndFollowsTheSelection()
     {
         ScriptRunner host = Harness.NewGame(1);
