@@ -817,8 +817,8 @@ public class Options : AManager<Options>
         }
         
         // C# evaluates arguments left to right, so width, height and windowed are read in the
-        // order they were saved.
-        Screen.SetResolution(int.Parse(sr.ReadLine()), int.Parse(sr.ReadLine()), bool.Parse(sr.ReadLine()));
+        // order they were saved; windowed is kept, and full screen is its inverse.
+        Screen.SetResolution(int.Parse(sr.ReadLine()), int.Parse(sr.ReadLine()), !(windowedMode = bool.Parse(sr.ReadLine())));
         
         AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.x = int.Parse(sr.ReadLine());
         AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.y = int.Parse(sr.ReadLine());

@@ -28,6 +28,25 @@ public class MenuTests
     }
 
     [Fact]
+    public void AWindowedResolutionIsShownWindowedAfterARestart()
+    {
+        var host = Harness.Start(1);
+        host.Frames(60);
+        host.ClickText("Video");
+        host.ClickText("1280 x 1024");
+        host.ClickText("Windowed");
+        host.ClickText("Set Resolution");
+        host.ClickText("Back To Main");
+        string config = File.ReadAllText("saves/config.sav");
+
+        host = Harness.Start(1, dir => File.WriteAllText(Path.Combine(dir, "saves", "config.sav"), config));
+        host.Frames(60);
+        host.ClickText("Video");
+        Assert.Contains(GUI.lastFrame, e => e.kind == "Toggle[x]" && e.text == "Windowed");
+        Assert.False(Screen.fullScreen);
+    }
+
+    [Fact]
     public void AReboundPauseKeyPausesThePlay()
     {
         var host = Harness.NewGame();
