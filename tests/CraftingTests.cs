@@ -9,7 +9,7 @@ using Xunit;
 
 public class CraftingTests
 {
-    const int Logs = 2, Planks = 26, CopperOre = 12, Coal = 9, CopperBar = 16, CopperTippedArrows = 88;
+    const int Logs = 2, Planks = 26, CopperOre = 12, Coal = 9, CopperBar = 16, FlintKnife = 60, CopperTippedArrows = 88;
 
     static ResourceManager Stock { get { return AManager<ResourceManager>.getInstance(); } }
     static CraftingManager Crafting { get { return AManager<CraftingManager>.getInstance(); } }
@@ -103,6 +103,17 @@ public class CraftingTests
         Assert.Equal(1, Stock.materials[Logs]);
         Assert.Equal(2, Stock.materials[Planks]);
         Assert.DoesNotContain(GUI.lastFrame, e => e.text == "Wood Planks x2");
+    }
+
+    [Fact]
+    public void AFlintKnifeQueuedFromTheToolsIsMadeByTheCarpenter()
+    {
+        ScriptRunner host = Harness.NewGame(8);
+        Select(host, "Tools", "Flint Knife");
+        host.ClickText("Add 1 to Queue");
+        Assert.Equal("Flint Knife", Queue);
+        RunUntil(host, () => Crafting.craftingQue.Count == 0, 3000);
+        Assert.Equal(1, Stock.materials[FlintKnife]);
     }
 
     [Fact]
