@@ -20,6 +20,7 @@ namespace Host
         public string[] workshops;
         public float craftTime;
         public int amount;
+        public int difficulty;
         public int[] recipeTypes;
         public int[] recipeAmounts;
         public float[] equipment; // type, damageMod, damageReduction, range, chanceToBreak; null if not gear
@@ -77,9 +78,9 @@ namespace Host
                 var e = new ResourceEntry
                 {
                     index = Int(r[0]), name = r[1], worth = Int(r[2]), mass = Float(r[3]), storage = Int(r[4]), menu = r[5],
-                    crafters = List(r[6]), workshops = List(r[7]), craftTime = Float(r[8]), amount = Int(r[9]),
+                    crafters = List(r[6]), workshops = List(r[7]), craftTime = Float(r[8]), amount = Int(r[9]), difficulty = Int(r[10]),
                 };
-                var recipe = r[10] == "-" ? new string[0][] : r[10].Split(',').Select(p => p.Split(':')).ToArray();
+                var recipe = r[11] == "-" ? new string[0][] : r[11].Split(',').Select(p => p.Split(':')).ToArray();
                 e.recipeTypes = recipe.Select(p => Int(p[0])).ToArray();
                 e.recipeAmounts = recipe.Select(p => Int(p[1])).ToArray();
                 equipment.TryGetValue(e.index, out e.equipment);

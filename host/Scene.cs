@@ -406,6 +406,7 @@ namespace Host
                     r.workshopTags = e.workshops;
                     r.craftTime = e.craftTime;
                     r.amountCrafted = e.amount;
+                    r.difficulty = e.difficulty;
                     r.resourceTypes = e.recipeTypes;
                     r.resourceAmounts = e.recipeAmounts;
                     r.stackAmount = 1;

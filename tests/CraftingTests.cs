@@ -9,7 +9,7 @@ using Xunit;
 
 public class CraftingTests
 {
-    const int Logs = 2, Planks = 26, CopperOre = 12, Coal = 9, CopperBar = 16, FlintKnife = 60, CopperTippedArrows = 88;
+    const int Logs = 2, Planks = 26, CopperOre = 12, Coal = 9, CopperBar = 16, SteelBar = 20, FlintKnife = 60, SteelPlateHelm = 73, CopperTippedArrows = 88;
 
     static ResourceManager Stock { get { return AManager<ResourceManager>.getInstance(); } }
     static CraftingManager Crafting { get { return AManager<CraftingManager>.getInstance(); } }
@@ -71,6 +71,14 @@ public class CraftingTests
         return host;
     }
 
+    /// <summary>Seed 8's settler of that profession at the given level (a craft of difficulty 1 never fails from level 18).</summary>
+    static APlayableEntity Crafter(string profession, int level)
+    {
+        APlayableEntity unit = AManager<UnitManager>.getInstance().playerUnits.First(u => u.getProfession().getProfessionName() == profession);
+        unit.getProfession().setLevel(level);
+        return unit;
+    }
+
     static void RunUntil(ScriptRunner host, Func<bool> done, int frames)
     {
         for (int i = 0; i < frames && !done(); i += 50) host.Frames(50);
@@ -80,6 +88,7 @@ public class CraftingTests
     public void AQueuedCraftIsMadeAtTheWorkshopFromTheStock()
     {
         ScriptRunner host = Harness.NewGame(8);
+        Crafter("Carpenter", 20);
         host.ClickText("Structures");
         host.ClickText("Workshops");
         host.ClickText("Carpentry Bench");
@@ -109,6 +118,7 @@ public class CraftingTests
     public void AFlintKnifeQueuedFromTheToolsIsMadeByTheCarpenter()
     {
         ScriptRunner host = Harness.NewGame(8);
+        Crafter("Carpenter", 20);
         Select(host, "Tools", "Flint Knife");
         host.ClickText("Add 1 to Queue");
         Assert.Equal("Flint Knife", Queue);
@@ -134,6 +144,7 @@ public class CraftingTests
     public void KeepInStorageQueuesCraftsUntilTheStockReachesTheCount()
     {
         ScriptRunner host = Harness.NewGame(8);
+        Crafter("Carpenter", 20);
         PlaceBuilt(host, 0);
         host.Click(212, 13, 0);          // the Resources window's maximise button
         host.Click(190, 114, 0);         // its Building Materials section
@@ -211,7 +222,7 @@ public class CraftingTests
         Stock.AddResource(CopperOre, 2);
         Stock.AddResource(Coal, 2);
         Crafting.AddCraft(Stock.resourceObjects[CopperBar]);
-        APlayableEntity smith = AManager<UnitManager>.getInstance().playerUnits.First(u => u.getProfession().getProfessionName() == "Blacksmith");
+        APlayableEntity smith = Crafter("Blacksmith", 20);
         RunUntil(host, () => smith.bubbleString == "The Forge needs fuel.", 1500);
         Assert.Equal("The Forge needs fuel.", smith.bubbleString);
         host.Frames(300);
@@ -223,6 +234,23 @@ public class CraftingTests
         Assert.Equal(1, Stock.materials[CopperBar]);
         Assert.Equal(0, Stock.materials[CopperOre]);
         Assert.Equal(0, Stock.materials[Coal]);
+    }
+
+    [Fact]
+    public void ALevelOneBlacksmithFailsAtTheFinestArmourWithItsLoss()
+    {
+        ScriptRunner host = Harness.NewGame(8);
+        PlaceBuilt(host, 3);             // an Anvil
+        APlayableEntity smith = Crafter("Blacksmith", 1);
+        smith.preferences["notification.crafterfail"] = true;   // as its Preferences' "Crafting failure." sets it
+        Stock.AddResource(SteelBar, 8);
+        for (int i = 0; i < 4; i++) Crafting.AddCraft(Stock.resourceObjects[SteelPlateHelm]);   // difficulty 5: 85 in 100 fail at level 1
+        var log = AManager<GUIManager>.getInstance().textLines;
+        Time.timeScale = 4;
+        RunUntil(host, () => log.Contains(smith.unitName + " failed at crafting Steel Plate Helm."), 6000);
+        int failed = log.IndexOf(smith.unitName + " failed at crafting Steel Plate Helm.");
+        Assert.True(failed >= 0, "no failure in 4 crafts");
+        Assert.Contains("loss", log[failed + 1]);
     }
 
     [Fact]
