@@ -610,15 +610,11 @@ namespace Host
 
             // The generic selector is a one-voxel box from its corner, scaled in blocks; the chop
             // designation takes the trees inside its collider.
-            var generic = Selector("GenericDesignationSelector", typeof(GenericDesignation));
-            var genericBox = generic.AddComponent<BoxCollider>();
-            genericBox.center = new Vector3(0.1f, 0.1f, 0.1f);
-            genericBox.size = new Vector3(0.2f, 0.2f, 0.2f);
-            cp.GenericDesignationSelector = Asset(generic);
+            cp.GenericDesignationSelector = Asset(Zone("GenericDesignationSelector", typeof(GenericDesignation)));
             cp.FarmDesignationSelector = Asset(FarmZone("FarmDesignationSelector"));
-            cp.RoadDesignationSelector = Asset(Selector("RoadDesignationSelector", typeof(RoadDesignation)));
+            cp.RoadDesignationSelector = Asset(Zone("RoadDesignationSelector", typeof(RoadDesignation)));
             cp.HallDesignationSelector = Asset(Selector("HallDesignationSelector", typeof(HallDesignation)));
-            cp.LivestockDesignationSelector = Asset(Selector("LivestockDesignationSelector", typeof(LivestockDesignation)));
+            cp.LivestockDesignationSelector = Asset(Zone("LivestockDesignationSelector", typeof(LivestockDesignation)));
             cp.targetBox = Asset(Selector("TargetBox", null));
             cp.patrolBox = Asset(PatrolMarker("PatrolBox"));
             cp.buildObj = buildObjects[0];
@@ -634,10 +630,26 @@ namespace Host
             return go;
         }
 
-        /// <summary>A patrol point marker: its line to the next point is a flat line mesh in a child.</summary>
+        /// <summary>
+        /// A selector with a one-voxel box from its corner, scaled in blocks to its area: a zone's or a guard
+        /// point's box lies over the ground blocks it is placed on, and a click on it selects its window.
+        /// </summary>
+        private static GameObject Zone(string name, Type script)
+        {
+            var go = Selector(name, script);
+            Box(go, new Vector3(0.2f, 0.2f, 0.2f)).center = new Vector3(0.1f, 0.1f, 0.1f);
+            return go;
+        }
+
+        /// <summary>
+        /// A patrol point marker, over the middle of its cell: a one-voxel box on the ground block under it,
+        /// so that a click selects its window and the cell stays free to walk. Its line to the next point
+        /// is a flat line mesh in a child.
+        /// </summary>
         private static GameObject PatrolMarker(string name)
         {
             var go = Selector(name, typeof(PatrolSelector));
+            Box(go, new Vector3(0.2f, 0.2f, 0.2f)).center = new Vector3(0f, -0.1f, 0f);
             var line = VisualChild(go.transform, "line");
             Add(line, GameType("FlatLineRenderer"));
             go.GetComponent<PatrolSelector>().line = line.transform;
@@ -647,7 +659,7 @@ namespace Host
         /// <summary>A farm zone: no blocks yet, a farm tick every 40 seconds, reseeding after harvest.</summary>
         private static GameObject FarmZone(string name)
         {
-            var go = Selector(name, typeof(FarmDesignation));
+            var go = Zone(name, typeof(FarmDesignation));
             var farm = go.GetComponent<FarmDesignation>();
             farm.farmState = new List<int>();
             farm.growthRate = 1f;
@@ -937,11 +949,11 @@ namespace Host
         {
             design.accessPointObj = accessPoint;
             design.farmDesignation = Asset(FarmZone("FarmDesignation"));
-            design.roadDesignation = Asset(Selector("RoadDesignation", typeof(RoadDesignation)));
+            design.roadDesignation = Asset(Zone("RoadDesignation", typeof(RoadDesignation)));
             design.hallDesignation = Asset(Selector("HallDesignation", typeof(HallDesignation)));
-            design.livestockDesignation = Asset(Selector("LivestockDesignation", typeof(LivestockDesignation)));
+            design.livestockDesignation = Asset(Zone("LivestockDesignation", typeof(LivestockDesignation)));
             // A guard point: its highlight (blue or red while being placed) and the mesh of its radius.
-            var guard = Selector("GuardPointSelector", typeof(GuardPoint));
+            var guard = Zone("GuardPointSelector", typeof(GuardPoint));
             VisualChild(guard.transform, "HIGHLIGHT");
             VisualChild(guard.transform, "CHUNKMESH");
             design.guardPointSelector = Asset(guard);

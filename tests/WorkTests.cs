@@ -361,4 +361,79 @@ public class WorkTests
         Assert.Single(dm.livestockZones);
         Assert.True(ChunkManager.getInstance().chunkArray[l.chunk.x, l.chunk.y, l.chunk.z].blocks[l.block.x, l.block.y, l.block.z].isLivestock);
     }
+
+    /// <summary>The grass block at the offset from the wagon, or the nearest one with no settler within three
+    /// blocks (a settler there would take the camera's click).</summary>
+    private static Coordinate ClearGrass(int dx, int dz)
+    {
+        return Enumerable.Range(0, 25).Select(i => GrassNearWagon(dx + i % 5 - 2, dz + i / 5 - 2)).OrderBy(g => Vector3.Distance(g.world, GrassNearWagon(dx, dz).world))
+            .First(g => ChunkManager.getInstance().GetBlockAt(g) is >= 1 and <= 7
+                && UnitManager.getInstance().playerUnits.All(u => Mathf.Max(Mathf.Abs(u.coordinate.absolute.x - g.absolute.x), Mathf.Abs(u.coordinate.absolute.z - g.absolute.z)) > 3));
+    }
+
+    [Fact]
+    public void AClickOnAFarmALivestockZoneARoadAGuardPointOrAPatrolPointOpensItsWindow()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        DesignManager dm = DesignManager.getInstance();
+        host.Key(KeyCode.Space); // paused: the settlers stay where they are
+        Coordinate r = ClearGrass(-8, -4), f = ClearGrass(8, -4), l = ClearGrass(-6, 4);
+        // A road object comes only from a legacy save's designations (farm count first): one block.
+        Vector3 corner = r.world - Vector3.one * 0.1f;
+        Func<Vector3i, string> xyz = v => v.x + "," + v.y + "," + v.z;
+        System.IO.Directory.CreateDirectory("saves/legacy");
+        System.IO.File.WriteAllLines("saves/legacy/de.sav", new[] { "0", "0", "", "0", "", "1",
+            corner.x + "/" + corner.y + "/" + corner.z + "/1/1/1/1/" + xyz(r.block) + "/" + xyz(r.chunk) + "/", "0" });
+        dm.LoadGame("legacy");
+
+        host.ClickText("Design");
+        ClickBlock(host, r);
+        Assert.Contains("Road Designation", GUI.ScreenText());
+        host.ClickText("Remove This Road");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RoadDesignation>());
+
+        host.ClickText("Farm");
+        host.ClickText("Wheat Seeds");
+        DesignateArea(host, f, f);
+        host.ClickText("Farm"); // back to the crops: no longer designing
+        ClickBlock(host, f);
+        host.ClickText("Do Not Reseed");
+        Assert.False(dm.farmZones.Single().GetComponent<FarmDesignation>().replant);
+        host.ClickText("Remove Wheat Farm");
+        host.ClickText("Confirm");
+        Assert.Empty(dm.farmZones);
+
+        host.ClickText("Farm");
+        host.ClickText("Livestock");
+        DesignateArea(host, l, l);
+        host.ClickText("Livestock");
+        ClickBlock(host, l);
+        host.ClickText("Remove This Designation");
+        Assert.Empty(dm.livestockZones);
+
+        host.ClickText("Military");
+        host.ClickText("Guard Positions");
+        ClickBlock(host, f);
+        host.ClickText("Guard Positions");
+        ClickBlock(host, f);
+        Assert.Contains(GUI.lastFrame, e => e.text == "Guard Position");
+
+        // A route of two points; > goes to the second, Edit Route adds a third, < goes back to the first.
+        host.ClickText("Patrol Routes");
+        ClickBlock(host, l);
+        ClickBlock(host, r);
+        host.ClickText("Done");
+        ClickBlock(host, l);
+        host.ClickText(">");
+        Assert.Contains("Patrol Route  (Point 2 of 2)", GUI.ScreenText());
+        host.ClickText("Edit Route");
+        ClickBlock(host, ClearGrass(-10, 0));
+        host.ClickText("Done");
+        Assert.Equal(3, dm.patrolRoutes.Single().patrolPoints.Count);
+        ClickBlock(host, r);
+        host.ClickText("<");
+        Assert.Contains("Patrol Route  (Point 1 of 3)", GUI.ScreenText());
+        host.ClickText("Remove Route");
+        Assert.Empty(dm.patrolRoutes);
+    }
 }
