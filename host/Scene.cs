@@ -910,6 +910,8 @@ namespace Host
             w.walkSpeed = 0.3f;
             w.chargeSpeed = 0.6f;
             w.moveFrequency = 5;
+            // Fed: a herded animal loses 0.05 an hour, seeks a trough below 0.4 and dies below 0.1.
+            w.hunger = 1f;
             w.mainBone = bone.transform;
             return go;
         }

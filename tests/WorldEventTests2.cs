@@ -79,6 +79,38 @@ public class WorldEventTests2
     }
 
     [Fact]
+    public void ASheepHerdedIntoALivestockZoneBesideAFullTroughIsAliveAfterTwoDays()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        TimeManager tm = TimeManager.getInstance();
+        Timber_and_Stone.Event.EventManager.getInstance().Register(new PluginTests.Denier()); // no invasion
+        BuildStructure trough = CraftingTests.PlaceBuilt(host, 19);
+        trough.fuelLevel = 1f;
+        // The zone on level ground south-west of the trough: an animal's path search (ChunkManager.PathFinding)
+        // finds no way up or down a step.
+        Vector3i c = Coordinate.FromWorld(trough.transform.position).absolute - new Vector3i(12, 0, 3);
+        Settlement.LivestockZone(c);
+        Assert.True(um.playerUnits[2].setProfession(ProfessionType("Herder")));
+        ResourceManager.getInstance().AddResource(125, 1); // a crook
+        WildFauna sheep = um.AddAnimal("sheep", SmallWorld.Ground(c.x - 4, c.z).world).GetComponent<WildFauna>();
+        sheep.taggedDomesticated = true; // as Herd in its window marks it
+        Assert.True(host.Until(() => sheep.domesticated, 3000));
+
+        // 48 hours at four times speed, each brought on at once unless the sheep is hungry (under 0.4).
+        Time.timeScale = 4;
+        for (int h = 0; h < 48; h++)
+        {
+            tm.time = tm.hour + 0.999f;
+            host.Frames(2);
+            host.Until(() => sheep.hunger >= 0.4f || sheep.action == "dead", 300);
+        }
+        Assert.NotEqual("dead", sheep.action);
+        Assert.True(sheep.domesticated);
+        Assert.True(trough.fuelLevel < 1f); // it has eaten there
+    }
+
+    [Fact]
     public void APatrolRouteDrawnFromTheMilitaryMenuIsWalkedByASoldier()
     {
         ScriptRunner host = Harness.NewGame(1);
