@@ -412,7 +412,8 @@ public class WorkTests
     /// blocks (a settler there would take the camera's click).</summary>
     private static Coordinate ClearGrass(int dx, int dz)
     {
-        return Enumerable.Range(0, 25).Select(i => GrassNearWagon(dx + i % 5 - 2, dz + i / 5 - 2)).OrderBy(g => Vector3.Distance(g.world, GrassNearWagon(dx, dz).world))
+        Coordinate at = GrassNearWagon(dx, dz);
+        return Enumerable.Range(0, 25).Select(i => GrassNearWagon(dx + i % 5 - 2, dz + i / 5 - 2)).OrderBy(g => Vector3.Distance(g.world, at.world))
             .First(g => ChunkManager.getInstance().GetBlockAt(g) is >= 1 and <= 7
                 && UnitManager.getInstance().playerUnits.All(u => Mathf.Max(Mathf.Abs(u.coordinate.absolute.x - g.absolute.x), Mathf.Abs(u.coordinate.absolute.z - g.absolute.z)) > 3));
     }
