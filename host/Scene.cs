@@ -841,9 +841,11 @@ namespace Host
         private static GameObject UnitBody(string name, string tag)
         {
             var go = Prefab(name, tag);
-            var c = go.AddComponent<CapsuleCollider>();
-            c.radius = 0.05f;
-            c.height = 0.3f;
+            // A box from the feet two blocks up: TaskSleep moves its centre into the bed and puts it
+            // back at (0, 0.2, 0) at waking.
+            var c = go.AddComponent<BoxCollider>();
+            c.center = new Vector3(0, 0.2f, 0);
+            c.size = new Vector3(0.1f, 0.4f, 0.1f);
             go.AddComponent<AudioSource>();
             return go;
         }

@@ -132,6 +132,28 @@ public class SettlerTests
     }
 
     [Fact]
+    public void ASettlerOnScheduledSleepSleepsInABedAndARightClickOrderGetsHerUp()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        BuildStructure bed = CraftingTests.PlaceBuilt(host, 5);
+        APlayableEntity katherine = Settler("Katherine");
+        Select(host, katherine);
+        katherine.preferences["sleep.autonomous"] = false;
+        katherine.preferences["sleep.schedule"] = true;
+        katherine.preferences["sleep.schedule.morning"] = true; // hours 8 and 9: now
+        Assert.True(RunUntil(host, () => bed.isOccupied(), 1200));
+        host.Frames(100);
+        Assert.True(bed.isOccupied());
+        Assert.Contains("Sleeping", katherine.getWhatImDoing());
+
+        Coordinate target = GroundBelow(bed.transform.position + new Vector3(-3 * ChunkManager.getInstance().voxelSize, 2, 0));
+        OrderMove(host, target);
+        Assert.True(katherine.taskStackContains(GameType("Timber_and_Stone.Tasks.TaskForcedMove")));
+        Assert.True(RunUntil(host, () => katherine.coordinate == target, 600));
+        Assert.False(bed.isOccupied());
+    }
+
+    [Fact]
     public void AnArchersMainHandChoiceOpensOnItsSlotAndSetsHisArrowPreference()
     {
         ScriptRunner host = Harness.NewGame(1);
