@@ -96,8 +96,9 @@ public class WorldEventTests
 
         // Damage lands in the frame the attack animation passes 60%, not before.
         Assert.True(host.Until(() => um.playerUnits.Any(u => u.hitpoints < u.maxHP), 1200));
-        Enemy biter = um.enemyUnits.Select(e => e.GetComponent<Enemy>()).Single(e => e.attackHit && e.action == "waiting");
-        Assert.InRange(biter.animation[biter.attackAnim].normalizedTime, 0.6f, 1f);
+        var biters = um.enemyUnits.Select(e => e.GetComponent<Enemy>()).Where(e => e.attackHit && e.action == "waiting").ToList();
+        Assert.NotEmpty(biters);
+        Assert.All(biters, biter => Assert.InRange(biter.animation[biter.attackAnim].normalizedTime, 0.6f, 1f));
         Assert.Contains("A " + enemy.unitName + " has been spotted by ", GUI.ScreenText());
     }
 
@@ -108,7 +109,8 @@ public class WorldEventTests
         UnitManager um = UnitManager.getInstance();
         Options.getInstance().toggleOptions[0] = false;
         APlayableEntity settler = um.playerUnits[0];
-        Enemy wolf = um.AddEnemy("wolf", settler.transform.position + new Vector3(0.4f, 0.5f, 0), false, 0).GetComponent<Enemy>();
+        // Two blocks west, on the settler's level (seed 1: a block higher two blocks east).
+        Enemy wolf = um.AddEnemy("wolf", settler.transform.position + new Vector3(-0.4f, 0.5f, 0), false, 0).GetComponent<Enemy>();
 
         Assert.True(host.Until(() => um.playerUnits.Any(u => u.getWhatImDoing().Contains("Attacking Wolf")), 300));
         Assert.True(host.Until(() => !wolf.isAlive(), 1200));

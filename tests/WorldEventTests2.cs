@@ -120,17 +120,18 @@ public class WorldEventTests2
         host.ClickText("Design");
         host.ClickText("Military");
         host.ClickText("Patrol Routes");
-        foreach (int dz in new[] { -3, 3 }) // seed 1: ground 2 layers higher at dz 3
+        foreach (var (dx, dz) in new[] { (2, -3), (6, 5) }) // seed 1: ground at layer 12 and around (6, 5) at 11
         {
-            Vector3 p = Camera.main.WorldToScreenPoint(SmallWorld.Ground(c.x + 2, c.z + dz).world - new Vector3(0, 0.12f, 0));
+            Vector3 p = Camera.main.WorldToScreenPoint(SmallWorld.Ground(c.x + dx, c.z + dz).world - new Vector3(0, 0.12f, 0));
             Input.SetMousePosition(p.x, p.y);
             host.Frames(3);
             host.Click(p.x, Screen.height - p.y, 0);
         }
         host.ClickText("Done");
         PatrolRoute route = dm.patrolRoutes.Single();
-        Assert.Equal(2, route.patrolPoints.Count);
-        Assert.NotEqual(route.patrolPoints[0].coordinate.absolute.y, route.patrolPoints[1].coordinate.absolute.y);
+        // Each point is on the ground's cell, also on layer 11, where the marker's place on the
+        // cell's bottom face is a hair below it in floats.
+        Assert.Equal(new[] { 12, 11 }, route.patrolPoints.Select(pt => pt.coordinate.absolute.y));
         // Each point's line to the next (the loop's too) is drawn.
         Assert.All(route.patrolPoints, pt => Assert.NotEmpty(pt.markerObj.GetComponent<PatrolSelector>().line.GetComponent<MeshFilter>().mesh.vertices));
 

@@ -82,7 +82,9 @@ namespace Timber_and_Stone
             Vector3 size = cm.chunkSize;
             Vector3 worldSize = cm.worldSize;
             int chunkX = (int)Mathf.Floor(pos.x / (size.x * voxel) + worldSize.x / 2);
-            int chunkY = (int)Mathf.Floor(pos.y / (size.y * voxel) + worldSize.y / 2);
+            // A position on a cell's bottom face, which float rounding can put a hair below it,
+            // belongs to that cell.
+            int chunkY = (int)Mathf.Floor(pos.y / (size.y * voxel) + worldSize.y / 2 + 0.001f);
             int chunkZ = (int)Mathf.Floor(pos.z / (size.z * voxel) + worldSize.z / 2);
             int x = (int)Mathf.Floor((pos.x - (voxel * size.x * chunkX - voxel * size.x * worldSize.x / 2)) / voxel);
             int z = (int)Mathf.Floor((pos.z - (voxel * size.z * chunkZ - voxel * size.z * worldSize.z / 2)) / voxel);
