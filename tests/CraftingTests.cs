@@ -9,7 +9,7 @@ using Xunit;
 
 public class CraftingTests
 {
-    const int Logs = 2, Planks = 26, CopperOre = 12, Coal = 9, CopperBar = 16, SteelBar = 20, FlintKnife = 60, SteelPlateHelm = 73, CopperTippedArrows = 88;
+    const int Logs = 2, Planks = 26, CopperOre = 12, Coal = 9, CopperBar = 16, SteelBar = 20, FlintKnife = 60, StoneHammer = 93, SteelPlateHelm = 73, CopperTippedArrows = 88;
 
     static ResourceManager Stock { get { return AManager<ResourceManager>.getInstance(); } }
     static CraftingManager Crafting { get { return AManager<CraftingManager>.getInstance(); } }
@@ -128,15 +128,19 @@ public class CraftingTests
     }
 
     [Fact]
-    public void AFlintKnifeQueuedFromTheToolsIsMadeByTheCarpenter()
+    public void AFlintKnifeAndAStoneHammerQueuedFromTheToolsAreMadeByTheCarpenter()
     {
         ScriptRunner host = Harness.NewGame(8);
         Crafter("Carpenter", 20);
+        int hammers = Stock.materials[StoneHammer]; // the start stock's
         Select(host, "Tools", "Flint Knife");
         host.ClickText("Add 1 to Queue");
-        Assert.Equal("Flint Knife", Queue);
+        host.ClickText("Stone Hammer");
+        host.ClickText("Add 1 to Queue");
+        Assert.Equal("Flint Knife,Stone Hammer", Queue);
         RunUntil(host, () => Crafting.craftingQue.Count == 0, 3000);
         Assert.Equal(1, Stock.materials[FlintKnife]);
+        Assert.Equal(hammers + 1, Stock.materials[StoneHammer]);
     }
 
     [Fact]
