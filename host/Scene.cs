@@ -891,6 +891,8 @@ namespace Host
             // Its staff in the right hand glows (particles) while it raises the dead.
             var staff = VisualChild(units.necromancer.GetComponent<Enemy>().weaponBoneR, "Staff");
             staff.AddComponent<ParticleSystem>();
+            // The combat log names an enemy's weapon from its Equipment.
+            Add<Equipment>(staff).equipmentName = "Staff";
             units.necromancer.GetComponent<Enemy>().weaponR = staff.transform;
             units.wolfEnemies = Enumerable.Range(0, 2).Select(i => MakeEnemy("Wolf" + i, "Wolf", i, 50 + 20 * i, 7 + 2 * i)).ToArray();
             units.spiderEnemies = Enumerable.Range(0, 3).Select(i => MakeEnemy("Spider" + i, "Spider", i, 40 + 40 * i, 6 + 3 * i)).ToArray();

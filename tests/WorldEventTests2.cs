@@ -177,6 +177,21 @@ public class WorldEventTests2
     }
 
     [Fact]
+    public void ANecromancersFireballThatHitsASettlerTakesHitPointsAndLogsTheHit()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        UnitManager um = UnitManager.getInstance();
+        Options.getInstance().toggleOptions[0] = false;
+        Vector3i c = um.playerUnits[0].coordinate.absolute;
+        um.AddEnemy("necromancer", SmallWorld.Ground(c.x + 6, c.z).world, false, 0);
+        var log = GUIManager.getInstance().textLines;
+        Assert.True(host.Until(() => log.Any(l => l.StartsWith("Necromancer's Staff hits ")), 1200));
+        string hit = log.First(l => l.StartsWith("Necromancer's Staff hits "));
+        APlayableEntity settler = um.playerUnits.First(u => hit.StartsWith("Necromancer's Staff hits " + u.unitName + " in the "));
+        Assert.True(settler.hitpoints < settler.maxHP);
+    }
+
+    [Fact]
     public void ARichSettlementsNightInvasionCanBeTheNecromancer()
     {
         ScriptRunner host = Harness.NewGame(1);
