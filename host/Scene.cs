@@ -841,8 +841,8 @@ namespace Host
         private static GameObject UnitBody(string name, string tag)
         {
             var go = Prefab(name, tag);
-            // A box from the feet two blocks up: TaskSleep moves its centre into the bed and puts it
-            // back at (0, 0.2, 0) at waking.
+            // A box from the unit's place two blocks up: TaskSleep moves its centre into the bed
+            // and puts it back at (0, 0.2, 0) at waking.
             var c = go.AddComponent<BoxCollider>();
             c.center = new Vector3(0, 0.2f, 0);
             c.size = new Vector3(0.1f, 0.4f, 0.1f);
