@@ -184,10 +184,11 @@ public class WorldEventTests2
         Options.getInstance().toggleOptions[0] = false;
         Vector3i c = um.playerUnits[0].coordinate.absolute;
         um.AddEnemy("necromancer", SmallWorld.Ground(c.x + 6, c.z).world, false, 0);
+        const string hits = "Necromancer's Staff hits ";
         var log = GUIManager.getInstance().textLines;
-        Assert.True(host.Until(() => log.Any(l => l.StartsWith("Necromancer's Staff hits ")), 1200));
-        string hit = log.First(l => l.StartsWith("Necromancer's Staff hits "));
-        APlayableEntity settler = um.playerUnits.First(u => hit.StartsWith("Necromancer's Staff hits " + u.unitName + " in the "));
+        Assert.True(host.Until(() => log.Any(l => l.StartsWith(hits)), 1200));
+        string hit = log.First(l => l.StartsWith(hits));
+        APlayableEntity settler = um.playerUnits.First(u => hit.StartsWith(hits + u.unitName + " in the "));
         Assert.True(settler.hitpoints < settler.maxHP);
     }
 
