@@ -16,7 +16,7 @@ public class CraftingTests
     static string Queue { get { return string.Join(",", Crafting.craftingQue.Select(w => w.resource.resourceName)); } }
 
     /// <summary>Starts placing a structure as its structures-menu button does, and clicks the first spot where it can stand.</summary>
-    static BuildStructure Place(ScriptRunner host, int slot)
+    internal static BuildStructure Place(ScriptRunner host, int slot)
     {
         ControlPlayer cp = AManager<WorldManager>.getInstance().controllerObj.GetComponent<ControlPlayer>();
         cp.designType = eDesignType.STRUCTURE;

@@ -274,8 +274,9 @@ public class SettlerTests
         Vector3 p = Camera.main.WorldToScreenPoint(wagon.transform.position + new Vector3(0, 0.1f, 0));
         host.Click(p.x, Screen.height - p.y, 0);
         Assert.Same(wagon, Player.selectedObject);
-        host.ClickText("Rename Wagon");
+        Assert.Contains(GUI.lastFrame, e => e.text == "The wagon provides 100 mass for all storage types.");
+        host.ClickText("Deconstruct Wagon");
         Assert.IsType<BuildStructure>(Player.selectedObject);
-        Assert.Contains(GUI.lastFrame, e => e.kind == "TextField" && e.text == "Wagon");
+        Assert.Contains(GUI.lastFrame, e => e.text == "Cancel");
     }
 }
