@@ -841,6 +841,9 @@ namespace Host
         private static GameObject UnitBody(string name, string tag)
         {
             var go = Prefab(name, tag);
+            // Live units are on layer 10: BlockObstructed leaves it out, and clicks and the shots'
+            // line of fire find them (a dead enemy moves to 11).
+            go.layer = 10;
             // A box from the unit's place two blocks up: TaskSleep moves its centre into the bed
             // and puts it back at (0, 0.2, 0) at waking.
             var c = go.AddComponent<BoxCollider>();

@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using Host;
+using Timber_and_Stone;
 using UnityEngine;
 using Xunit;
 
@@ -112,6 +113,31 @@ public class CraftingTests
         Assert.Equal(1, Stock.materials[Logs]);
         Assert.Equal(2, Stock.materials[Planks]);
         Assert.DoesNotContain(GUI.lastFrame, e => e.text == "Wood Planks x2");
+    }
+
+    [Fact]
+    public void AStructurePutDownWhereAStoppedSettlerStandsIsBuilt()
+    {
+        ScriptRunner host = Harness.NewGame(8);
+        Crafter("Carpenter", 20);
+        // A stopped settler stays on the cell where the bench's first block goes.
+        APlayableEntity stopped = AManager<UnitManager>.getInstance().playerUnits.First(u => u.getProfession().getProfessionName() != "Carpenter");
+        stopped.interruptTask(SmallWorld.Task("TaskStopped"));
+        host.Frames(2);
+        Coordinate cell = Coordinate.FromWorld(stopped.transform.position);
+        host.ClickText("Structures");
+        host.ClickText("Workshops");
+        host.ClickText("Carpentry Bench");
+        Vector3 s = Camera.main.WorldToScreenPoint(cell.world - new Vector3(0, ChunkManager.getInstance().voxelSize / 2, 0));
+        Input.SetMousePosition(s.x, s.y);
+        host.Frames(2);
+        BuildStructure bench = AManager<WorldManager>.getInstance().controllerObj.GetComponent<ControlPlayer>().currentSelectBox.GetComponent<BuildStructure>();
+        host.Click(s.x, Screen.height - s.y, 0);
+        Assert.Equal(cell.absolute, Coordinate.FromChunkBlock(bench.startingChunk, bench.startingBlock).absolute);
+
+        RunUntil(host, () => bench.isBuilt, 1500);
+        Assert.True(bench.isBuilt, "built with the settler still on its cell");
+        Assert.Equal(cell.absolute, Coordinate.FromWorld(stopped.transform.position).absolute);
     }
 
     [Fact]

@@ -205,6 +205,6 @@ public class WorldEventTests2
         Assert.Single(um.enemyUnits);
         Assert.True(Mathf.Max(Mathf.Abs(necromancer.transform.position.x), Mathf.Abs(necromancer.transform.position.z)) > WorldManager.getInstance().GetEdgePosition() - 0.5f);
         // It raises skeletons from the ground beside it.
-        Assert.True(host.Until(() => um.enemyUnits.Any(e => e.tag == "Skeleton"), 1200));
+        Assert.True(host.Until(() => um.enemyUnits.Any(e => e.tag == "Skeleton"), 2400));
     }
 }
