@@ -109,13 +109,16 @@ public class WorldEventTests
         UnitManager um = UnitManager.getInstance();
         Options.getInstance().toggleOptions[0] = false;
         APlayableEntity settler = um.playerUnits[0];
-        // Two blocks west, on the settler's level (seed 1: a block higher two blocks east).
-        Enemy wolf = um.AddEnemy("wolf", settler.transform.position + new Vector3(-0.4f, 0.5f, 0), false, 0).GetComponent<Enemy>();
+        // Two blocks east, where seed 1's ground is a block higher: the cell diagonal to it one layer
+        // below is as near as a settler comes, 0.3 away, a float's hair beyond bare hands' reach.
+        Enemy wolf = um.AddEnemy("wolf", settler.transform.position + new Vector3(0.4f, 0.5f, 0), false, 0).GetComponent<Enemy>();
 
         Assert.True(host.Until(() => um.playerUnits.Any(u => u.getWhatImDoing().Contains("Attacking Wolf")), 300));
         Assert.True(host.Until(() => !wolf.isAlive(), 1200));
         Assert.Equal("dead", wolf.action);
         Assert.Contains("Wolf is slain by ", GUI.ScreenText());
+        // The attack ends on the dead wolf.
+        Assert.True(host.Until(() => !um.playerUnits.Any(u => u.getWhatImDoing().Contains("Attacking Wolf")), 300));
 
         // The corpse's window: Gather Resources; a forager skins it (hair, fat, hide) and it is gone.
         host.Frames(30);

@@ -340,12 +340,17 @@ namespace Timber_and_Stone.Tasks {
 			float channelTime = animationState.length / animationState.speed * channelNormalized;
 
 			// Keeps re-walking while the target stays out of range; a failed walk ends the attack
-			// without success.
+			// without success, and a walk that left the unit where it was brought it as near as it
+			// can come.
 			while (Vector3.Distance(target.position, unit.transform.position) > range) {
+				Vector3 before = unit.transform.position;
 				TaskSmartWalkMovingTarget path = new TaskSmartWalkMovingTarget(unit, target.transform);
 				yield return path;
 				if (!path.completedSuccessfully) {
 					yield break;
+				}
+				if (unit.transform.position == before) {
+					break;
 				}
 			}
 
