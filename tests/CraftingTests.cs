@@ -73,7 +73,7 @@ public class CraftingTests
     }
 
     /// <summary>Seed 8's settler of that profession at the given level (a craft of difficulty 1 never fails from level 18).</summary>
-    static APlayableEntity Crafter(string profession, int level)
+    internal static APlayableEntity Crafter(string profession, int level)
     {
         APlayableEntity unit = AManager<UnitManager>.getInstance().playerUnits.First(u => u.getProfession().getProfessionName() == profession);
         unit.getProfession().setLevel(level);

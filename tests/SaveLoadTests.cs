@@ -97,7 +97,7 @@ public class SaveLoadTests
         ScriptRunner host = LoadFromList(SaveFromEscapeMenu(Harness.NewGame(8)));
         Assert.Equal(100, CraftingManager.getInstance().GetStorageCap(1));
         // The carpenter fetches a hammer from the wagon to build it.
-        UnitManager.getInstance().playerUnits.First(u => u.getProfession().getProfessionName() == "Carpenter").getProfession().setLevel(20);
+        CraftingTests.Crafter("Carpenter", 20);
         BuildStructure bench = CraftingTests.Place(host, 0);
         Assert.True(host.Until(() => bench.isBuilt, 1500));
     }
