@@ -424,6 +424,11 @@ public abstract class ALivingEntity : MonoBehaviour, IDamageable
             Instantiate(bloodParticles, transform.position + new Vector3(0, 0.21f, 0), transform.rotation);
         }
 
+        if (!isAlive())
+        {
+            return;
+        }
+
         this.hitpoints -= damage;
         if (hitpoints <= 0)
         {

@@ -352,6 +352,9 @@ public class WorldEventTests
         foreach (APlayableEntity u in um.playerUnits.Skip(1)) u.TakeDamage(wolf, 1000);
         host.Frames(2);
         Assert.False(GUIManager.getInstance().gameOver);
+        um.playerUnits[1].TakeDamage(wolf, 10); // a blow on a settler already dead is no second death
+        host.Frames(2);
+        Assert.Equal(7, deaths.deaths);
         um.playerUnits[0].TakeDamage(wolf, 1000);
         host.Frames(2);
 
