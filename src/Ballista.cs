@@ -158,7 +158,7 @@ public class Ballista : MonoBehaviour
     public void Select () {
         // Read back the barrel angles so the sliders start where the barrel points; the vertical
         // angle is stored relative to the 270 degree base roll that GUIwindow applies.
-        hSliderValue = barrel.localEulerAngles.x;
+        hSliderValue = Mathf.DeltaAngle(0f, barrel.localEulerAngles.x);
         vSliderValue = barrel.localEulerAngles.z - 270f;
 
         highlight.renderer.enabled = true;
