@@ -482,21 +482,21 @@ public class BuildStructure : MonoBehaviour, IGUIWindow, IDamageable {
 		finalWorkPos[0] = startingChunk;
 		finalWorkPos[1] = startingBlock + new Vector3(standPos2[0].x, 0, standPos2[0].y);
 		//correction
-		if(finalWorkPos[0].x > 31){
-			finalWorkPos[0].x -= 32;
-			finalWorkPos[1].x++;
+		if(finalWorkPos[1].x > 31){
+			finalWorkPos[1].x -= 32;
+			finalWorkPos[0].x++;
 		}
-		else if(finalWorkPos[0].x < 0){
-			finalWorkPos[0].x += 32;
-			finalWorkPos[1].x--;
+		else if(finalWorkPos[1].x < 0){
+			finalWorkPos[1].x += 32;
+			finalWorkPos[0].x--;
 		}
-		if(finalWorkPos[0].z > 31){
-			finalWorkPos[0].z -= 32;
-			finalWorkPos[1].z++;
+		if(finalWorkPos[1].z > 31){
+			finalWorkPos[1].z -= 32;
+			finalWorkPos[0].z++;
 		}
-		else if(finalWorkPos[0].z < 0){
-			finalWorkPos[0].z += 32;
-			finalWorkPos[1].z--;
+		else if(finalWorkPos[1].z < 0){
+			finalWorkPos[1].z += 32;
+			finalWorkPos[0].z--;
 		}
 		return finalWorkPos;
 	}
