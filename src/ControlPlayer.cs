@@ -439,11 +439,13 @@ public class ControlPlayer : AFactionController, IEventListener
 				kvp = AManager<ChunkManager>.getInstance().Pick(pick.point, direction, true);
 				// Abs is applied because GetBlockAtPosition can return negative ids, and the
 				// lookup at the end indexes by id.
-				blockID = Mathf.Abs(AManager<ChunkManager>.getInstance().GetBlockAtPosition(kvp[0], kvp[1], Vector3.zero, false));
+				if(kvp != null)
+					blockID = Mathf.Abs(AManager<ChunkManager>.getInstance().GetBlockAtPosition(kvp[0], kvp[1], Vector3.zero, false));
 			}
 		}else{
 			kvp = AManager<ChunkManager>.getInstance().Pick(currentCamera.transform.position, currentCamera.ScreenPointToRay(Input.mousePosition).direction, true);
-			blockID = Mathf.Abs(AManager<ChunkManager>.getInstance().GetBlockAtPosition(kvp[0], kvp[1], Vector3.zero, false));
+			if(kvp != null)
+				blockID = Mathf.Abs(AManager<ChunkManager>.getInstance().GetBlockAtPosition(kvp[0], kvp[1], Vector3.zero, false));
 		}
 		defaultMask = ~defaultMask;
 		if(Physics.Raycast(currentCamera.ScreenPointToRay(Input.mousePosition), out pick, 300f, defaultMask))
@@ -1500,15 +1502,18 @@ public class ControlPlayer : AFactionController, IEventListener
 				true);
 		}
 		
-		// No null check on kvp here, unlike the designation picks.
-		selectedChunk = kvp[0];
-		Vector3 blockLocation = new Vector3(kvp[1].x,kvp[1].y,kvp[1].z);
-		
-		Vector3 newPosition = blockLocation + kvp[2];
-		startSelectPick = newPosition;
-		Vector3 newTransform = AManager<ChunkManager>.getInstance().GetWorldPosition(selectedChunk, newPosition);
-		newTransform += new Vector3(-voxelSize/2,-voxelSize/2,-voxelSize/2);
-		currentSelectBox.position = newTransform;
+		// The box moves only when a voxel is picked, as with the designation picks; the clicks
+		// below still end targetting.
+		if(kvp != null){
+			selectedChunk = kvp[0];
+			Vector3 blockLocation = new Vector3(kvp[1].x,kvp[1].y,kvp[1].z);
+			
+			Vector3 newPosition = blockLocation + kvp[2];
+			startSelectPick = newPosition;
+			Vector3 newTransform = AManager<ChunkManager>.getInstance().GetWorldPosition(selectedChunk, newPosition);
+			newTransform += new Vector3(-voxelSize/2,-voxelSize/2,-voxelSize/2);
+			currentSelectBox.position = newTransform;
+		}
 		
 		//if the player right clicks, exit targetting
 		if(Input.GetMouseButtonDown(1) && !cameraRotate){
