@@ -228,6 +228,10 @@ public class CraftingQueueWindow : MonoBehaviour {
 		}
 
 		CraftingManager craftMgr = AManager<CraftingManager>.getInstance();
+		if(this.queuePosIndex >= craftMgr.craftingQue.Count) {
+			this.queuePosIndex = -1;
+			return;
+		}
 		// The menu lines up with the selected row and follows the scroll offset. It is hidden once
 		// that row scrolls out of the visible list.
 		Rect editorRect = new Rect(offsetX, window.yMin + 28 + this.quePosY * 20 - this.scrollPosition.y, 140, 84);
