@@ -1117,6 +1117,7 @@ public class Enemy : MonoBehaviour, IGUIWindow, IDamageable {
 					target = null;
 					smashDoor = false;
 					Wait(0.1f);
+					return;
 				}
 			}
 			if ( target.GetComponent<BuildStructure>().health <= 0 ) {
@@ -2115,9 +2116,9 @@ public class Enemy : MonoBehaviour, IGUIWindow, IDamageable {
 					return false;
 				}
 				openList.Sort((a, b) => a.fValue.CompareTo(b.fValue));
-				// After the ascending sort this takes the open node with the highest f-value, and
+				// After the ascending sort this takes the open node with the lowest f-value, and
 				// the partial path leads there.
-				Node tempNode = openList[openList.Count-1];
+				Node tempNode = openList[0];
 				while ( tempNode.parent != null ) {
 					Node parentNode = tempNode;
 					tempNode = parentNode.parent;
@@ -2352,6 +2353,9 @@ public class Enemy : MonoBehaviour, IGUIWindow, IDamageable {
 					transform.position = save;
 					path.RemoveAt(path.Count-1);
 					GetPosition();
+					if ( path.Count == 0 ) {
+						return;
+					}
 					walkToPosition = transform.position + voxelSize * path[path.Count-1];
 				}
 			}
