@@ -125,7 +125,7 @@ public class Fire : MonoBehaviour {
 					Transform fireObj = Instantiate(AManager<ChunkManager>.getInstance().fireObj,hit.transform.position, Quaternion.identity) as Transform;
 					fireObj.Rotate(new Vector3(-90,0,0));
 					fireObj.GetComponent<Fire>().Init(hit.transform);
-					StartCoroutine(KillAnimal(hit.transform));
+					hit.GetComponent<WildFauna>().StartCoroutine(KillAnimal(hit.transform));
 				}
 			}else if(hit.transform.tag == "Wolf" || hit.transform.tag == "Spider"  || hit.transform.tag == "Goblin"){
 				hit.GetComponent<Enemy>().health -= 1 * Time.deltaTime;
@@ -216,12 +216,12 @@ public class Fire : MonoBehaviour {
 				// shrub.
 				if(!hit.transform.GetComponent<TreeFlora>().onFire){
 					hit.transform.GetComponent<TreeFlora>().onFire = true;
-					StartCoroutine(TreeFireSpread(hit.transform));
+					hit.transform.GetComponent<TreeFlora>().StartCoroutine(TreeFireSpread(hit.transform));
 				}
 			}else if(hit.transform.GetComponent<Shrub>() != null){
 				if(!hit.transform.GetComponent<Shrub>().onFire){
 					hit.transform.GetComponent<Shrub>().onFire = true;
-					StartCoroutine(TreeFireSpread(hit.transform));
+					hit.transform.GetComponent<Shrub>().StartCoroutine(TreeFireSpread(hit.transform));
 				}
 			}
 		}
