@@ -38,7 +38,7 @@ public partial class GUIManager : AManager<GUIManager> {
             // downward, hence the subtraction from Screen.height.
             var point = Camera.mainCamera.WorldToViewportPoint(e.transform.position+new Vector3(0f, 0.6f, 0f));
             if(e.workPercent!=null) {
-                if(point.z >= 1.5 || point.z <= 11) {
+                if(point.z >= 1.5 && point.z <= 11) {
                     GUI.DrawTexture(new Rect(Screen.width*point.x-37f, Screen.height-Screen.height*point.y, 74f, 14f), progressBar);
                     GUI.DrawTexture(new Rect(Screen.width*point.x-35f, Screen.height-Screen.height*point.y+2f, 70f*e.workPercent.Value, 10f), progress, ScaleMode.ScaleAndCrop);
                 }
