@@ -99,9 +99,14 @@ public class GuardPoint : MonoBehaviour, IGUIWindow {
 		// Once placed, Update no longer rechecks placement.
 		placed = true;
 		
-		// Slots are rebuilt empty at the same count, so any unit references on the old slots are
-		// dropped without interrupting them.
+		// Slots are rebuilt empty at the same count; units holding the old slots are interrupted
+		// first.
 		int guards = maxGuards;
+		foreach (Timber_and_Stone.Tasks.WorkGuardPosition w in work) {
+			if (w.unit != null) {
+				w.unit.interruptTask();
+			}
+		}
 		work.Clear ();
 		for (int i = 0; i < guards; i ++) {
 			work.Add (new Timber_and_Stone.Tasks.WorkGuardPosition (null, this));
