@@ -39,11 +39,12 @@ public class HumanSettlerWindow : MonoBehaviour {
 	}
 
 	public void Update() {
-		// With no unit selected and no first-person unit, the open slot popup is closed. With only
-		// no unit selected, rename mode and both sleep dropdowns are reset, so they start closed
-		// the next time a unit is shown.
+		// With no unit selected and no first-person unit, the open slot popup is closed and rename
+		// mode is reset. With only no unit selected, rename mode and both sleep dropdowns are
+		// reset, so they start closed the next time a unit is shown.
 		if (this.entity == null && this.guiMgr.controllerObj.GetComponent<ControlPlayer>().firstPersonUnit == null) {
 			this.inventorySlot = 0;
+			this.rename = false;
 		}
 		else if (this.entity == null) {
 			this.rename = false;
