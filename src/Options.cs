@@ -744,8 +744,7 @@ public class Options : AManager<Options>
         sw.WriteLine(Screen.height);
         sw.WriteLine(windowedMode);
         
-        // Window positions are written as floats but read back with int.Parse. The load only
-        // succeeds while these values are whole numbers.
+        // Window positions are written as floats and read back with float.Parse.
         sw.WriteLine(AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.x);
         sw.WriteLine(AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.y);
         sw.WriteLine(AManager<GUIManager>.getInstance().GetComponent<CraftingQueueWindow>().windowRect.x);
@@ -820,14 +819,14 @@ public class Options : AManager<Options>
         // order they were saved; windowed is kept, and full screen is its inverse.
         Screen.SetResolution(int.Parse(sr.ReadLine()), int.Parse(sr.ReadLine()), !(windowedMode = bool.Parse(sr.ReadLine())));
         
-        AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.x = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.y = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().GetComponent<CraftingQueueWindow>().windowRect.x = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().GetComponent<CraftingQueueWindow>().windowRect.y = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().storageWindowPosition.x = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().storageWindowPosition.y = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().watchWindowPosition.x = int.Parse(sr.ReadLine());
-        AManager<GUIManager>.getInstance().watchWindowPosition.y = int.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.x = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().GetComponent<HumanSettlerWindow>().windowRect.y = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().GetComponent<CraftingQueueWindow>().windowRect.x = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().GetComponent<CraftingQueueWindow>().windowRect.y = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().storageWindowPosition.x = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().storageWindowPosition.y = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().watchWindowPosition.x = float.Parse(sr.ReadLine());
+        AManager<GUIManager>.getInstance().watchWindowPosition.y = float.Parse(sr.ReadLine());
         
         AManager<GUIManager>.getInstance().GetComponent<ResourceWindow>().windowHeight = int.Parse(sr.ReadLine());
         AManager<GUIManager>.getInstance().GetComponent<ResourceWindow>().windowShown = bool.Parse(sr.ReadLine());
