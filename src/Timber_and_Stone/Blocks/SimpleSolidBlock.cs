@@ -170,9 +170,7 @@ namespace Timber_and_Stone.Blocks {
 					= new int[6];
 
 
-				// Every side face and the bottom use slot 1, so setUVTop is the only other slot
-				// read here and setUVEast, South, West and Bottom have no effect on this mesh.
-				uv = this.uvCords[1]/16;
+				uv = this.uvCords[2]/16;
 				iBase = toReturn.renderCords.Count;
 				cordsLocal[0].vertex = new Vector3(1, 0, 1);
 				cordsLocal[1].vertex = new Vector3(1, 0, 0);
@@ -341,7 +339,7 @@ namespace Timber_and_Stone.Blocks {
 
 
 				// The bottom face starts at full brightness, 1.0, unlike the 0.95 of the sides.
-				uv = this.uvCords[1]/16;
+				uv = this.uvCords[5]/16;
 				iBase = toReturn.renderCords.Count;
 				cordsLocal[0].vertex = new Vector3(0, 0, 1);
 				cordsLocal[1].vertex = new Vector3(0, 0, 0);
@@ -428,7 +426,7 @@ namespace Timber_and_Stone.Blocks {
 					= new int[6];
 
 
-				uv = this.uvCords[1]/16;
+				uv = this.uvCords[4]/16;
 				iBase = toReturn.renderCords.Count;
 				cordsLocal[0].vertex = new Vector3(0, 0, 0);
 				cordsLocal[1].vertex = new Vector3(0, 0, 1);
@@ -512,7 +510,7 @@ namespace Timber_and_Stone.Blocks {
 					= new int[6];
 
 
-				uv = this.uvCords[1]/16;
+				uv = this.uvCords[3]/16;
 				iBase = toReturn.renderCords.Count;
 				cordsLocal[0].vertex = new Vector3(1, 0, 0);
 				cordsLocal[1].vertex = new Vector3(0, 0, 0);
