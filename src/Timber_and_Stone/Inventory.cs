@@ -45,9 +45,10 @@ namespace Timber_and_Stone {
             }
         }
         /// <summary>
-        /// The cached weight is not reset here.
+        /// The cached weight is reset here.
         /// </summary>
         public void Clear(){
+            weight = null;
             inventory.Clear();
         }
         public void CopyTo(KeyValuePair<Resource, int>[] arr, int arrayIndex){
