@@ -155,12 +155,13 @@ namespace Timber_and_Stone {
 
         /// <summary>
         /// Each worker runs forever. The exception handler keeps one bad request from ending the
-        /// thread, but that request is then never marked done.
+        /// thread, and still marks that request done.
         /// </summary>
         private void pfMainLoop() {
             while(true) {
+                Pathfind pf = null;
                 try {
-                    Pathfind pf = pathfinderQueue.Dequeue();
+                    pf = pathfinderQueue.Dequeue();
 
                     sw.Reset(); sw.Start();
                     PathfinderAStar(pf);
@@ -180,6 +181,10 @@ namespace Timber_and_Stone {
                 }
                 catch(Exception e) {
                     AManager<GUIManager>.getInstance().AddTextLine("EX: " + e.Message);
+                    if(pf != null)
+                        pf.isDone = true;
+                    openNodes.Clear();
+                    closedNodes.Clear();
                 }
             }
         }
@@ -224,7 +229,7 @@ namespace Timber_and_Stone {
                 if(closedNodes.Contains(walkablePos))
                     continue;
 
-                targets.Add(target.absolute);
+                targets.Add(walkablePos);
             }
 
             if(targets.Count == 0)
