@@ -100,6 +100,7 @@ namespace Timber_and_Stone {
                 // A route with a single point shows no line, even though its self-path is found.
                 if(path.pathFound && patrolPoints.Count > 1) {
                     from.pathToNext = path;
+                    patrolPoints[i] = from;
 
                     // Render new line
                     Vector3 position = new Vector3(0.0f, 0.1f, 0.0f);
