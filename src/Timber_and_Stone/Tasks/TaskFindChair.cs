@@ -39,7 +39,8 @@ namespace Timber_and_Stone.Tasks{
 						// Keyed by the working position, so the coordinate the unit ends on after
 						// pathing maps back to its seat; two seats sharing a position keep only
 						// the last one.
-						positions[Coordinate.FromChunkBlock(pos[0], pos[1])] = struc;
+						if(pos != null)
+							positions[Coordinate.FromChunkBlock(pos[0], pos[1])] = struc;
 					}
 				}
 			}
