@@ -154,7 +154,7 @@ public class WorldEventTests2
         cp.buildObj = ResourceManager.getInstance().buildObjects[8];
         cp.StartDesigning();
         BuildStructure door = null;
-        for (int x = 600; door == null; x += 40)
+        for (int x = 150; door == null; x += 40)
         {
             Input.SetMousePosition(x, Screen.height - 600);
             host.Frames(2);
@@ -167,7 +167,11 @@ public class WorldEventTests2
         Door hinge = door.transform.Find("HingeObject").GetComponent<Door>();
         Assert.True(hinge.isBuilt);
 
-        // A skeleton walking on the block beside the door stops and smashes it.
+        // A skeleton walking on the block beside the door stops and smashes it. The door stands away
+        // from the settlers and the soldier lays down arms, or they would strike the skeleton down first.
+        foreach (APlayableEntity u in um.playerUnits)
+            if (u.getProfession().getProfessionName() == "Infantry")
+                u.setProfession(typeof(AProfession).Assembly.GetType("Timber_and_Stone.Profession.Human.Builder", true));
         Coordinate at = Coordinate.FromChunkBlock(door.startingChunk, door.startingBlock);
         Enemy skeleton = um.AddEnemy("skeleton", (at + new Vector3i(1, 0, 0)).world, false, 0).GetComponent<Enemy>();
         Assert.True(host.Until(() => skeleton.smashDoor, 600));

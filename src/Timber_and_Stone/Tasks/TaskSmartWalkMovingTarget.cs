@@ -34,10 +34,13 @@ namespace Timber_and_Stone.Tasks
                 // planned toward that block.
                 position = Coordinate.FromWorld(target.position);
 
-                // If the unit is already within 0.3 of the target block, the task ends without
-                // completing successfully.
+                // If the unit is already within 0.3 of the target block, the task ends
+                // successfully.
                 if (Vector3.Distance(unit.coordinate.world, position.world) <= 0.3f)
+                {
+                    completedSuccessfully = true;
                     yield break;
+                }
 
                 ATaskPathfinder taskPathFinder = new TaskGetPathClosestNeighbor(unit.coordinate, position, unit.collider);
                 yield return taskPathFinder;
