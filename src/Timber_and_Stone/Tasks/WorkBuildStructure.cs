@@ -12,6 +12,7 @@ namespace Timber_and_Stone.Tasks
     class WorkBuildStructure : AWorkTask
     {
 		private Coordinate structPos;
+		private bool claimedBuild;
 
 		public Transform structure { get; private set; }
 
@@ -40,11 +41,12 @@ namespace Timber_and_Stone.Tasks
             int[] tools = new int[] { 93, 94, 95, 96 };
             BuildStructure buildStructure = structure.GetComponent<BuildStructure>();
             // When another unit is already building it, this task exits. That exit still runs
-            // cleanup, which clears beingBuilt.
+            // cleanup, which leaves beingBuilt to the unit that set it.
             if (buildStructure.beingBuilt) {
                 yield break;
             }
             buildStructure.beingBuilt = true;
+            this.claimedBuild = true;
 
             TaskGetItems toolCheck = new TaskGetItems(unit, ItemList.Any(tools));
             yield return toolCheck;
@@ -123,7 +125,11 @@ namespace Timber_and_Stone.Tasks
         {
             this.unit.workPercent = null;
             this.unit.fatigueRate = 0f;
-			this.structure.GetComponent<BuildStructure>().beingBuilt = false;
+			if (this.claimedBuild)
+			{
+				this.structure.GetComponent<BuildStructure>().beingBuilt = false;
+				this.claimedBuild = false;
+			}
             this.unit.PlayAnimation(ALivingEntity.Animations.Idle);
             base.cleanup();
             // Tree structures are destroyed only after a successful build, and after base cleanup
