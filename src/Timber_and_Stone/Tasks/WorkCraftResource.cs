@@ -136,7 +136,7 @@ namespace Timber_and_Stone.Tasks
 								}
 							}
 
-							if (struc.GetWorkingPositions(unit) != null || struc.shape == "1X1") {
+							if (struc.GetWorkingPositions(unit) != null) {
 								
 								Vector3[] pos = struc.GetWorkingPositions(unit);
 								// Keyed by working coordinate, so the structure can be looked up
