@@ -14,6 +14,9 @@ namespace Timber_and_Stone.Tasks
 		/// </summary>
 		private float? workCompleted = 0;
 
+		// True once this run has assigned its progress to unit.workPercent.
+		private bool progressAssigned = false;
+
 		public WorkGatherEnemy(iPool workpool, Enemy enemy) : base(workpool) { 
 			name = "Gathering from dead " + enemy.unitName;
 			this.enemy = enemy;
@@ -38,6 +41,7 @@ namespace Timber_and_Stone.Tasks
 		{		
 			// Set before walking so no other job targets this corpse meanwhile; cleanup always
 			// clears it, whether the task finishes or is dropped.
+			progressAssigned = false;
 			enemy.beingGathered = true;		
 			Coordinate target = Coordinate.FromWorld(enemy.transform.position);
 			ATask walkTask = new TaskSmartWalk(unit, start => new TaskGetPathClosestNeighbor(start, target, unit.collider));
@@ -47,6 +51,7 @@ namespace Timber_and_Stone.Tasks
 
 			// keep track of work completed
 			unit.workPercent = workCompleted;
+			progressAssigned = true;
 
 			unit.fatigueRate = 1;
 			unit.LookAtIgnoreHeight(Coordinate.FromWorld(enemy.transform.position));
@@ -128,7 +133,8 @@ namespace Timber_and_Stone.Tasks
 
 		public override void cleanup () {			
 			// Saves partial progress for a later run of this task before workPercent is cleared.
-			workCompleted = unit.workPercent;
+			if (progressAssigned)
+				workCompleted = unit.workPercent;
 			unit.workPercent = null;
 			enemy.beingGathered = false;
 			unit.fatigueRate = 0;
