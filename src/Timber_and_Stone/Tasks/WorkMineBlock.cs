@@ -55,6 +55,8 @@ namespace Timber_and_Stone.Tasks
 			var blockProperity = ChunkManager.getInstance().GetBlockPropertiesAt(coordinate);
 			if (blockProperity != null)
 				name += " " + blockProperity.getName();
+			else
+				yield break;
 
 			// Find and equip tool
 			var minToolIndex = blockProperity.getMinimumRequiredTool();
