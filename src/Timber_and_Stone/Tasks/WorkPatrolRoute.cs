@@ -102,9 +102,8 @@ namespace Timber_and_Stone.Tasks
 
 			for (int j = 0; j < 3; j++)
 			{
-				// Reverses at either end. A single-point route sets dir to 1 and then straight
-				// back from... index stays 0 is not guaranteed here, so keep routes with two or
-				// more points in mind when changing this.
+				// Reverses at either end. A single-point route keeps index at 0, since the index
+				// only moves on routes with two or more points.
 				if (index == route.patrolPoints.Count - 1) dir = -1;
 				if (index == 0) dir = 1;
 
@@ -124,7 +123,7 @@ namespace Timber_and_Stone.Tasks
 				{
 					// The index only moves when no enemy was engaged, so after a fight the unit
 					// goes back to the same point.
-					index += dir;
+					if (route.patrolPoints.Count > 1) index += dir;
 				}
 			}
 		}
