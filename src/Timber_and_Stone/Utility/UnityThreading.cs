@@ -43,11 +43,16 @@ namespace Timber_and_Stone.Utility
 
             public void Execute()
             {
-                // If the action throws, the task is never marked done and waiters without a
-                // timeout block forever.
-                action();
-                _isDone = true;
-                wait.Set();
+                // If the action throws, the task is still marked done and waiters are released.
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    _isDone = true;
+                    wait.Set();
+                }
             }
 
             public void Wait()
