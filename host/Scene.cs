@@ -827,7 +827,9 @@ namespace Host
         {
             var go = Prefab(name, "Arrow");
             Visual(go);
-            Box(go, Vector3.one * 0.05f).isTrigger = true;
+            // Bounds here are axis-aligned: a shot leaves 0.15 ahead of its shooter, and a box this
+            // small clears the shooter's own box, however turned.
+            Box(go, Vector3.one * 0.04f).isTrigger = true;
             go.AddComponent<Rigidbody>();
             var a = Add<Arrow>(go);
             a.type = type;

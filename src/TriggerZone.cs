@@ -14,7 +14,12 @@ public class TriggerZone : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Cleared every frame, so the flag stays true only while OnTriggerStay keeps reporting an
+	
+	}
+
+	// FixedUpdate is called once per physics step, before the trigger callbacks
+	void FixedUpdate () {
+        // Cleared every physics step, so the flag stays true only while OnTriggerStay keeps reporting an
         // enemy.
         triggered = false;
 	}

@@ -145,12 +145,12 @@ namespace UnityEngine
             }
             var running = components.Where(c => c.started && c is MonoBehaviour).ToList();
             foreach (Component c in running) if (Runs(c)) Send(c, "FixedUpdate");
+            Physics.Step();
             foreach (Component c in running) if (Runs(c)) Send(c, "Update");
             StepCoroutines(false);
             foreach (Component c in running) if (Runs(c)) Send(c, "LateUpdate");
 
             Animation.Step(Time.deltaTime);
-            Physics.Step();
 
             GUI.BeginFrame();
             foreach (Component c in running) if (Runs(c)) { Send(c, "OnGUI"); GUI.RunWindows(); }
