@@ -383,7 +383,7 @@ public class UnitManager : AManager<UnitManager>
 		for (int i = 0; i < playerUnits.Count; i++)
 		{
             var dist = Vector3.Distance(pos, playerUnits[i].coordinate.world);
-			if (dist < closestDistance && !playerUnits [i].isAlive())
+			if (dist < closestDistance && playerUnits [i].isAlive())
 			{
 				closestIndex = i;
 				closestDistance = dist;
