@@ -626,7 +626,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "ChunkData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/cdbackup.sav", "saves/" + settlementName + "/cd.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/cdbackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/cdbackup.sav", "saves/" + settlementName + "/cd.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/cdbackup.sav" );
         }
 
@@ -639,7 +641,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "UnitData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/unbackup.sav", "saves/" + settlementName + "/un.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/unbackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/unbackup.sav", "saves/" + settlementName + "/un.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/unbackup.sav" );
         }
 
@@ -652,7 +656,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "ResourceData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/rebackup.sav", "saves/" + settlementName + "/re.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/rebackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/rebackup.sav", "saves/" + settlementName + "/re.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/rebackup.sav" );
         }
 
@@ -665,7 +671,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "TerrainData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/trbackup.sav", "saves/" + settlementName + "/tr.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/trbackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/trbackup.sav", "saves/" + settlementName + "/tr.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/trbackup.sav" );
         }
 
@@ -678,7 +686,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "DesignData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/debackup.sav", "saves/" + settlementName + "/de.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/debackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/debackup.sav", "saves/" + settlementName + "/de.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/debackup.sav" );
         }
 
@@ -691,7 +701,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "CraftingData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/crbackup.sav", "saves/" + settlementName + "/cr.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/crbackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/crbackup.sav", "saves/" + settlementName + "/cr.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/crbackup.sav" );
         }
 
@@ -704,7 +716,9 @@ public class WorldManager : AManager<WorldManager>
             Time.timeScale = 0;
             AManager<GUIManager>.getInstance().saveError = "TimeData: " + saveError;
             AManager<GUIManager>.getInstance().escapeMenu = 8;
-            File.Copy( "saves/" + settlementName + "/tibackup.sav", "saves/" + settlementName + "/ti.sav", true);
+            if ( File.Exists( "saves/" + settlementName + "/tibackup.sav" ) ) {
+                File.Copy( "saves/" + settlementName + "/tibackup.sav", "saves/" + settlementName + "/ti.sav", true);
+            }
             File.Delete( "saves/" + settlementName + "/tibackup.sav" );
         }
 
