@@ -35,13 +35,13 @@ public class Shrub : MonoBehaviour, IGUIWindow
     {
         if(berryCount == 0)
         {
-            // Counts up only while the bush is empty; it is not reset here, so after the first
-            // regrowth it stays above the threshold.
+            // Counts up only while the bush is empty; it is reset when the berries return.
             berryCounter += 1f * Time.deltaTime;
             // 7200 seconds of game time, which is two hours, before berries return.
             if(berryCounter > 7200f)
             {
                 berryCount = 8;
+                berryCounter = 0f;
                 // Hide every renderer first so only the one variant that ShowShrub picks ends up
                 // visible.
                 HideShrub();

@@ -175,6 +175,20 @@ public class WorkTests
     }
 
     [Fact]
+    public void AGatheredBushRegrowsItsBerriesTwoHoursAfterEachGathering()
+    {
+        ScriptRunner host = Harness.NewGame(1);
+        Shrub bush = TerrainObjectManager.getInstance().shrubObjects.First();
+        bush.Gather();
+        bush.berryCounter = 7199.9f; // a tenth of a second short of two hours empty
+        host.Frames(6);
+        Assert.Equal(8, bush.berryCount);
+        bush.Gather();
+        host.Frames(6);
+        Assert.Equal(0, bush.berryCount);
+    }
+
+    [Fact]
     public void APlacedStorageIsBuiltByItsCrafterAndCountsTowardTheStorageCap()
     {
         ScriptRunner host = Harness.NewGame(1);
