@@ -45,6 +45,12 @@ public class StartSelector : MonoBehaviour
 			{
 				Vector3 normalized = (raycastHit.point - Camera.mainCamera.transform.position).normalized;
 				array = AManager<ChunkManager>.getInstance().Pick(raycastHit.point, normalized, true);
+				if (array == null)
+				{
+					this.RenderBad();
+					this.goodPosition = false;
+					return;
+				}
 			}
 			else
 			{
