@@ -1,4 +1,4 @@
-// The ballista (issue 14): a built ballista is operated by an infantry settler who operates siege
+// The ballista: a built ballista is operated by an infantry settler who operates siege
 // engines, and it fires its bolt at an enemy in its target zone,
 // impaling it.
 using System;

@@ -1,4 +1,4 @@
-// Crafting (issue 12): the crafting menu, the crafters at their workshops, keep-in-storage and the
+// Crafting: the crafting menu, the crafters at their workshops, keep-in-storage and the
 // resource, crafting queue and storage windows, on seed 8's settlement (a carpenter, a blacksmith and
 // a tailor; 6 wood logs in the wagon).
 using System;

@@ -96,7 +96,7 @@ public static class SmallWorld
 
 public class WorldTests
 {
-    // ---- issue 4: Coordinate against ChunkManager's maths ----
+    // ---- Coordinate against ChunkManager's maths ----
 
     [Fact]
     public void CoordinateNormalisesAsChunkManagerDoesAndEqualPlacesAreOneKey()
@@ -149,7 +149,7 @@ public class WorldTests
         }
     }
 
-    // ---- issue 4: the pathfinder's queue and open list ----
+    // ---- the pathfinder's queue and open list ----
 
     [Fact]
     public void PathToABlockGoesAroundAWallThroughThePathfindersQueue()
@@ -216,7 +216,7 @@ public class WorldTests
         Assert.False(list.Dequeue(out item));
     }
 
-    // ---- issue 5: the short forms of the block calls ----
+    // ---- the short forms of the block calls ----
 
     [Fact]
     public void AddBlockAndGetBlockAtPositionInShortFormsReadBackTheBlockSet()
@@ -235,7 +235,7 @@ public class WorldTests
         Assert.Equal((int)ETileType.Air, cm.GetBlockAtPosition(g.chunk, g.block, new Vector3(1, 2, 0)));
     }
 
-    // ---- issue 5: TaskGetItems ----
+    // ---- TaskGetItems ----
 
     private const int Feathers = 7, Fur = 8;
 
