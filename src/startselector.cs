@@ -35,7 +35,7 @@ public class StartSelector : MonoBehaviour
 
 	public void CheckPosition()
 	{
-		Vector3[] array = null;
+		Vector3[] pick = null;
 		RaycastHit raycastHit;
 		if (UnityEngine.Physics.Raycast(Camera.mainCamera.ScreenPointToRay(Input.mousePosition), out raycastHit))
 		{
@@ -44,8 +44,8 @@ public class StartSelector : MonoBehaviour
 			if (raycastHit.transform.tag == "PickPlane")
 			{
 				Vector3 normalized = (raycastHit.point - Camera.mainCamera.transform.position).normalized;
-				array = AManager<ChunkManager>.getInstance().Pick(raycastHit.point, normalized, true);
-				if (array == null)
+				pick = AManager<ChunkManager>.getInstance().Pick(raycastHit.point, normalized, true);
+				if (pick == null)
 				{
 					this.RenderBad();
 					this.goodPosition = false;
@@ -54,8 +54,8 @@ public class StartSelector : MonoBehaviour
 			}
 			else
 			{
-				array = AManager<ChunkManager>.getInstance().Pick(Camera.mainCamera.transform.position, Camera.mainCamera.ScreenPointToRay(Input.mousePosition).direction, true);
-				if (array == null)
+				pick = AManager<ChunkManager>.getInstance().Pick(Camera.mainCamera.transform.position, Camera.mainCamera.ScreenPointToRay(Input.mousePosition).direction, true);
+				if (pick == null)
 				{
 					this.RenderBad();
 					this.goodPosition = false;
@@ -65,23 +65,22 @@ public class StartSelector : MonoBehaviour
 		}
 		else
 		{
-			array = AManager<ChunkManager>.getInstance().Pick(Camera.mainCamera.transform.position, Camera.mainCamera.ScreenPointToRay(Input.mousePosition).direction, true);
-			if (array == null)
+			pick = AManager<ChunkManager>.getInstance().Pick(Camera.mainCamera.transform.position, Camera.mainCamera.ScreenPointToRay(Input.mousePosition).direction, true);
+			if (pick == null)
 			{
 				this.RenderBad();
 				this.goodPosition = false;
 				return;
 			}
 		}
-		// array[0] is the chunk, array[1] the block and array[2] an offset added to the block; the
+		// pick[0] is the chunk, pick[1] the block and pick[2] an offset added to the block; the
 		// wagon stands on the cell beside the picked face.
-		Vector3 vector = new Vector3(array[1].x, array[1].y, array[1].z);
-		Vector3 vector2 = vector + array[2];
-		Vector3 position = AManager<ChunkManager>.getInstance().GetWorldPosition(array[0], vector2);
+		Vector3 wagonBlock = pick[1] + pick[2];
+		Vector3 position = AManager<ChunkManager>.getInstance().GetWorldPosition(pick[0], wagonBlock);
 		// Lower by half a voxel so the wagon rests on the block surface, not at its centre.
 		position += new Vector3(0f, -this.voxelSize / 2f, 0f);
 		this.wagon.position = position;
-		this.wagon.GetComponent<BuildStructure>().SetStartPositions(array[0], vector2);
+		this.wagon.GetComponent<BuildStructure>().SetStartPositions(pick[0], wagonBlock);
 		this.goodPosition = this.wagon.GetComponent<BuildStructure>().canBuild;
 	}
 
