@@ -58,9 +58,9 @@ public class Shrub : MonoBehaviour, IGUIWindow
 		base.transform.eulerAngles = a;
 		// Random scale between 0.95 and 1.3, with rotation, so neighbouring bushes don't look
 		// identical.
-		float num = Random.Range(0.95f, 1.3f);
-		base.transform.localScale = new Vector3(num, num, num);
-		int num2;
+		float scale = Random.Range(0.95f, 1.3f);
+		base.transform.localScale = new Vector3(scale, scale, scale);
+		int variant;
 		if (loadGame)
 		{
 			if (this.berryCount <= 0)
@@ -70,12 +70,12 @@ public class Shrub : MonoBehaviour, IGUIWindow
 				base.transform.Find("shrub3").renderer.enabled = false;
 				// Empty bushes loaded from a save get a random head start of up to 7000 of the
 				// 7200 seconds, so they don't all regrow at once.
-				this.berryCounter = (float)Random.Range(0, 7000);
+				this.berryCounter = Random.Range(0, 7000);
 			}
 			else
 			{
-				num2 = Random.Range(0, 2);
-				if (num2 == 1)
+				variant = Random.Range(0, 2);
+				if (variant == 1)
 				{
 					base.transform.Find("shrub2").renderer.enabled = true;
 				}
@@ -90,8 +90,8 @@ public class Shrub : MonoBehaviour, IGUIWindow
 		{
 			// Random.Range with ints excludes the top value: 0, 1 or 2, so a new bush starts empty
 			// one time in three.
-			num2 = Random.Range(0, 3);
-			if (num2 == 1)
+			variant = Random.Range(0, 3);
+			if (variant == 1)
 			{
 				this.berryCount = 0;
 				base.transform.Find("shrub1").renderer.enabled = true;
@@ -101,7 +101,7 @@ public class Shrub : MonoBehaviour, IGUIWindow
 			else
 			{
 				this.berryCount = 8;
-				if (num2 == 2)
+				if (variant == 2)
 				{
 					base.transform.Find("shrub2").renderer.enabled = true;
 				}
@@ -125,12 +125,10 @@ public class Shrub : MonoBehaviour, IGUIWindow
 
 	public void HideShrub()
 	{
-		Renderer[] componentsInChildren = base.GetComponentsInChildren<Renderer>();
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Renderer[] renderers = base.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Renderer renderer = array[i];
-			renderer.enabled = false;
+			renderers[i].enabled = false;
 		}
 	}
 
@@ -139,8 +137,8 @@ public class Shrub : MonoBehaviour, IGUIWindow
 		if (this.berryCount > 0)
 		{
 			// Either berried variant is equally likely; 0 or 1 with the int overload.
-			int num = Random.Range(0, 2);
-			if (num == 1)
+			int variant = Random.Range(0, 2);
+			if (variant == 1)
 			{
 				base.transform.Find("shrub2").renderer.enabled = true;
 			}
@@ -157,23 +155,19 @@ public class Shrub : MonoBehaviour, IGUIWindow
 
 	public void RenderQueued()
 	{
-		Renderer[] componentsInChildren = base.GetComponentsInChildren<Renderer>();
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Renderer[] renderers = base.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Renderer renderer = array[i];
-			renderer.material = queTextures;
+			renderers[i].material = queTextures;
 		}
 	}
 
 	public void RenderTextured()
 	{
-		Renderer[] componentsInChildren = base.GetComponentsInChildren<Renderer>();
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Renderer[] renderers = base.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Renderer renderer = array[i];
-			renderer.material = textures;
+			renderers[i].material = textures;
 		}
 	}
 
@@ -221,10 +215,10 @@ public class Shrub : MonoBehaviour, IGUIWindow
 		GUIManager instance = AManager<GUIManager>.getInstance();
 
 		GUI.skin = instance.skin;
-		Vector3 vector = Camera.main.WorldToViewportPoint(base.transform.position);
+		Vector3 viewport = Camera.main.WorldToViewportPoint(base.transform.position);
 		// Panel sits 20 pixels right of the bush on screen; viewport y is flipped because GUI y
 		// grows downward.
-		Rect rect = new Rect((float)Screen.width * vector.x + 20f, (float)Screen.height - (float)Screen.height * vector.y, 206f, 74f);
+		Rect rect = new Rect(Screen.width * viewport.x + 20f, Screen.height - Screen.height * viewport.y, 206f, 74f);
 
 		// Flags the mouse as over the GUI so clicks on the panel don't also act on the world.
 		if (rect.Contains(Event.current.mousePosition))
