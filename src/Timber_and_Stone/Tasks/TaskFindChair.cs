@@ -34,13 +34,12 @@ namespace Timber_and_Stone.Tasks{
 
 			foreach (BuildStructure struc in chairs) {
 				if(!struc.isOccupied()){
-					if(struc.GetWorkingPositions(unit) != null || struc.shape == "1X1"){
+					if(struc.GetWorkingPositions(unit) != null){
 						Vector3[] pos = struc.GetWorkingPositions(unit);
 						// Keyed by the working position, so the coordinate the unit ends on after
 						// pathing maps back to its seat; two seats sharing a position keep only
 						// the last one.
-						if(pos != null)
-							positions[Coordinate.FromChunkBlock(pos[0], pos[1])] = struc;
+						positions[Coordinate.FromChunkBlock(pos[0], pos[1])] = struc;
 					}
 				}
 			}

@@ -47,11 +47,10 @@ namespace Timber_and_Stone.Tasks
 					{
                         // The first working position is used as chunk, the second as block; keying
                         // by coordinate keeps one bed per cell.
-                        if (struc.GetWorkingPositions(unit) != null || struc.shape == "1X1")
+                        if (struc.GetWorkingPositions(unit) != null)
 						{
                             Vector3[] pos = struc.GetWorkingPositions(unit);
-							if (pos != null)
-								positions[Coordinate.FromChunkBlock(pos[0], pos[1])] = struc;
+							positions[Coordinate.FromChunkBlock(pos[0], pos[1])] = struc;
 						}
 					}
 				}
