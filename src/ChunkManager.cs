@@ -2924,7 +2924,7 @@ public partial class ChunkManager : AManager<ChunkManager>
 					}
 
                     // Close enough. Calc the targetPosition
-                    Vector3 finalChunkPos = (currNode.position + Vector3.Scale(startChunk, chunkSize));
+                    Vector3 finalChunkPos = (openList[openList.Count-1].position + Vector3.Scale(startChunk, chunkSize));
 
 					int cChunkX, cChunkY, cChunkZ, cBlockX, cBlockY, cBlockZ;
 					normalizeCoordinates(Vector3.zero, finalChunkPos, out cChunkX, out cChunkY, out cChunkZ, out cBlockX, out cBlockY, out cBlockZ);

@@ -1545,6 +1545,8 @@ public class ControlPlayer : AFactionController, IEventListener
 		}else{
 			kvp = AManager<ChunkManager>.getInstance().Pick(currentCamera.transform.position, currentCamera.ScreenPointToRay(Input.mousePosition).direction, true);
 		}
+		if(kvp == null)
+			return Vector3.zero;
 		
 		return AManager<ChunkManager>.getInstance().GetWorldPosition(kvp[0], kvp[1]);
 	}

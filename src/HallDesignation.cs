@@ -3,13 +3,13 @@ using UnityEngine;
 public class HallDesignation : ADesignation {
 	
 	public void RemoveHall () {
-		// Road blocks keep their hall flag when the hall is removed, but every block loses its
-		// road flag.
+		// Every block loses its hall flag when the hall is removed, but blocks designated as roads
+		// keep their road flag.
 		for (int i = 0; i < blocks.Count; i ++) {
 			if (!AManager<DesignManager>.getInstance().roadCoords.Contains(Timber_and_Stone.Coordinate.FromChunkBlock(chunks[i], blocks[i]))) {
-				AManager<ChunkManager>.getInstance().chunkArray[(int)chunks[i].x, (int)chunks[i].y, (int)chunks[i].z].blocks[(int)blocks[i].x, (int)blocks[i].y, (int)blocks[i].z].isHall = false;
+				AManager<ChunkManager>.getInstance().chunkArray[(int)chunks[i].x, (int)chunks[i].y, (int)chunks[i].z].blocks[(int)blocks[i].x, (int)blocks[i].y, (int)blocks[i].z].isRoad = false;
 			}
-			AManager<ChunkManager>.getInstance().chunkArray[(int)chunks[i].x, (int)chunks[i].y, (int)chunks[i].z].blocks[(int)blocks[i].x, (int)blocks[i].y, (int)blocks[i].z].isRoad = false;
+			AManager<ChunkManager>.getInstance().chunkArray[(int)chunks[i].x, (int)chunks[i].y, (int)chunks[i].z].blocks[(int)blocks[i].x, (int)blocks[i].y, (int)blocks[i].z].isHall = false;
 		}
 	}
 	

@@ -270,7 +270,7 @@ public class TimeManager : AManager<TimeManager>
         if (UnityEngine.Random.Range(0,2) == 1)
         {
             // larger factions get their scheduled attack brought forward
-            if (AManager<UnitManager>.getInstance().LiveUnitCount() > 12 && UnityEngine.Random.Range(0,2)==1) 
+            if (AManager<UnitManager>.getInstance().LiveUnitCount() > 12 && UnityEngine.Random.Range(0,2)==1 && !(hour == nextAttackHour && day == nextAttackDay)) 
             {
                 // Pulls the attack one hour earlier, wrapping to 23 of the previous day. The check
                 // below catches it if that lands on the current hour.
@@ -289,7 +289,7 @@ public class TimeManager : AManager<TimeManager>
 
             // high food production brings scheduled migrants forward
             // there is also a special check every hour for desperate migrations
-            if (AManager<ResourceManager>.getInstance().foodProduction > 8)
+            if (AManager<ResourceManager>.getInstance().foodProduction > 8 && !(hour == nextMigrantHour && day == nextMigrantDay))
             {
                 nextMigrantHour -= 1;
                 if (nextMigrantHour == -1)
@@ -304,7 +304,7 @@ public class TimeManager : AManager<TimeManager>
             }
             // This stacks with the check above, so food production over 16 pulls migrants two
             // hours earlier.
-            if (AManager<ResourceManager>.getInstance().foodProduction > 16)
+            if (AManager<ResourceManager>.getInstance().foodProduction > 16 && !(hour == nextMigrantHour && day == nextMigrantDay))
             {
                 nextMigrantHour -= 1;
                 if (nextMigrantHour == -1)

@@ -411,9 +411,16 @@ public class WorkTests
         host.ClickText("Farm");
         host.ClickText("Hall");
         Coordinate h = GrassNearWagon(-4, -4);
+        Settlement.Road(h.absolute.x, h.absolute.z, 1);
         DesignateArea(host, h, h);
         Assert.NotNull(dm.hallZone);
         Assert.True(ChunkManager.getInstance().chunkArray[h.chunk.x, h.chunk.y, h.chunk.z].blocks[h.block.x, h.block.y, h.block.z].isHall);
+        // A new hall removes the old one: its road block stays a road and is no longer hall.
+        Coordinate h2 = GrassNearWagon(-5, -4);
+        DesignateArea(host, h2, h2);
+        Assert.True(ChunkManager.getInstance().chunkArray[h2.chunk.x, h2.chunk.y, h2.chunk.z].blocks[h2.block.x, h2.block.y, h2.block.z].isHall);
+        Assert.True(ChunkManager.getInstance().chunkArray[h.chunk.x, h.chunk.y, h.chunk.z].blocks[h.block.x, h.block.y, h.block.z].isRoad);
+        Assert.False(ChunkManager.getInstance().chunkArray[h.chunk.x, h.chunk.y, h.chunk.z].blocks[h.block.x, h.block.y, h.block.z].isHall);
         host.ClickText("Hall");
         host.ClickText("Livestock");
         Coordinate l = GrassNearWagon(-4, 3);

@@ -298,11 +298,24 @@ public class WorldEventTests
     }
 
     [Fact]
-    public void AScheduledInvasionComesOnItsHourAndTheNextIsSetWithinTheDay()
+    public void AScheduledMigrationOrInvasionComesOnItsHourAndTheNextIsSetWithinTheDay()
     {
         ScriptRunner host = Harness.NewGame(1);
         TimeManager tm = TimeManager.getInstance();
         UnitManager um = UnitManager.getInstance();
+        // A migration due on the coming hour comes then, though high food production brings schedules forward.
+        for (int i = 0; i < 10; i++)
+        {
+            int hour = tm.hour;
+            tm.nextAttackDay = tm.day + 1;
+            tm.nextMigrantDay = tm.day;
+            tm.nextMigrantHour = hour + 1;
+            tm.time = hour + 0.999f;
+            ResourceManager.getInstance().foodProduction = 20;
+            Assert.True(host.Until(() => tm.hour == hour + 1, 60));
+            Assert.True(tm.nextMigrantDay > tm.day || tm.nextMigrantHour > tm.hour, "migration due at " + tm.hour + " is now at " + tm.nextMigrantHour);
+        }
+
         tm.nextAttackDay = tm.day;
         tm.nextAttackHour = tm.hour + 1;
         tm.time = tm.hour + 0.999f;
