@@ -419,7 +419,7 @@ public class WorkTests
         Coordinate h2 = GrassNearWagon(-5, -4);
         DesignateArea(host, h2, h2);
         Assert.True(ChunkManager.getInstance().chunkArray[h2.chunk.x, h2.chunk.y, h2.chunk.z].blocks[h2.block.x, h2.block.y, h2.block.z].isHall);
-        Assert.True(ChunkManager.getInstance().chunkArray[h.chunk.x, h.chunk.y, h.chunk.z].blocks[h.block.x, h.block.y, h.block.z].isRoad);
+        Assert.True(ChunkManager.getInstance().CheckForRoadBlock((Vector3)h.chunk, (Vector3)h.block, Vector3.zero));
         Assert.False(ChunkManager.getInstance().chunkArray[h.chunk.x, h.chunk.y, h.chunk.z].blocks[h.block.x, h.block.y, h.block.z].isHall);
         host.ClickText("Hall");
         host.ClickText("Livestock");
